@@ -4,138 +4,96 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public enum RuntimePlatform
 {
-    public enum RuntimePlatform
+    OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+    WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+}
+
+public static class Time
+{
+    static readonly Stopwatch s_clock = Stopwatch.StartNew();
+    internal static double s_time, s_unscaled;
+    static float s_delta = 1f / 30f;
+    public static float frameStep = 1f / 30f;
+    public static float timeScale = 1f;
+    public static int frameCount { get; private set; }
+    public static float time => (float)s_time;
+    public static float unscaledTime => (float)s_unscaled;
+    public static float deltaTime => s_delta;
+    public static float unscaledDeltaTime => frameStep;
+    public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
+
+    internal static void Advance()
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-        WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+        frameCount++;
+        s_delta = frameStep * timeScale;
+        s_time += s_delta;
+        s_unscaled += frameStep;
     }
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    internal static void ResetClock() { frameCount = 0; s_time = s_unscaled = 0; timeScale = 1f; s_delta = frameStep; }
+}
 
-    public static class Time
-    {
-        static readonly Stopwatch s_clock = Stopwatch.StartNew();
-        internal static double s_time, s_unscaled;
-        static float s_delta = 1f / 30f;
-        public static float frameStep = 1f / 30f;
-        public static float timeScale = 1f;
-        public static float fixedDeltaTime = 0.02f;
-        public static int frameCount { get; private set; }
-        public static float time { get { return (float)s_time; } }
-        public static float timeSinceLevelLoad { get { return (float)s_time; } }
-        public static float unscaledTime { get { return (float)s_unscaled; } }
-        public static float deltaTime { get { return s_delta; } }
-        public static float smoothDeltaTime { get { return s_delta; } }
-        public static float unscaledDeltaTime { get { return frameStep; } }
-        public static float realtimeSinceStartup { get { return (float)s_clock.Elapsed.TotalSeconds; } }
+public static class Application
+{
+    public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
+    public static string dataPath { get; set; } = (AppContext.BaseDirectory.TrimEnd('/', '\\') + "/Data").Replace('\\', '/');
+    public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "PersistentData").Replace('\\', '/');
+    public static string streamingAssetsPath => dataPath + "/StreamingAssets";
+    public static bool isEditor { get; set; }
+    public static bool isPlaying { get; set; } = true;
+    public static int targetFrameRate { get; set; } = -1;
+}
 
-        internal static void Advance()
-        {
-            frameCount++;
-            s_delta = frameStep * timeScale;
-            s_time += s_delta;
-            s_unscaled += frameStep;
-        }
-        internal static void ResetClock() { frameCount = 0; s_time = s_unscaled = 0; timeScale = 1f; s_delta = frameStep; }
-    }
+public static class Screen
+{
+    public static int width { get; set; } = 1280;
+    public static int height { get; set; } = 720;
+}
 
-    public static class Application
-    {
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsPlayer;
-        public static string dataPath { get; set; } = (AppContext.BaseDirectory.TrimEnd('/', '\\') + "/Data").Replace('\\', '/');
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "PersistentData").Replace('\\', '/');
-        public static string temporaryCachePath { get { return persistentDataPath + "/Cache"; } }
-        public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
-        public static bool isEditor { get; set; }
-        public static bool isPlaying { get; set; } = true;
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string unityVersion { get { return "4.6.9f1"; } }
-        public static string loadedLevelName { get; set; } = "";
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static List<string> openedURLs = new List<string>();
-        public static bool quitRequested;
-        public static void OpenURL(string url) { openedURLs.Add(url); }
-        public static void Quit() { quitRequested = true; }
-    }
 
-    public static class Screen
-    {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 96f;
-        public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-    }
+public static class Input
+{
+    public static Vector3 mousePosition { get; set; }
+}
 
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+public static class Debug
+{
+    public static List<string> logged = new List<string>();
+    static void Write(string line) { logged.Add(line); Console.WriteLine(line); }
+    public static void Log(object message) => Write(message == null ? "Null" : message.ToString());
+    public static void Log(object message, Object context) => Log(message);
+    public static void LogWarning(object message) => Write("Warning: " + message);
+    public static void LogWarning(object message, Object context) => LogWarning(message);
+    public static void LogError(object message) => Write("Error: " + message);
+    public static void LogError(object message, Object context) => LogError(message);
+    public static void LogException(Exception exception) => Write("Exception: " + exception);
+}
 
-    public static class Input
-    {
-        public static Vector3 mousePosition { get; set; }
-        public static bool[] mouseButtons = new bool[3], mouseButtonsDown = new bool[3], mouseButtonsUp = new bool[3];
-        public static bool GetMouseButton(int b) { return mouseButtons[b]; }
-        public static bool GetMouseButtonDown(int b) { return mouseButtonsDown[b]; }
-        public static bool GetMouseButtonUp(int b) { return mouseButtonsUp[b]; }
-        public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; }
-    }
+public static class SystemInfo
+{
+    public static string graphicsDeviceName { get; set; } = "Generic GPU";
+}
 
-    public static class Debug
-    {
-        public static List<string> logged = new List<string>();
-        static void Write(string line) { logged.Add(line); Console.WriteLine(line); }
-        public static void Log(object message) { Write(message == null ? "Null" : message.ToString()); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Write("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message) { Write("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Write("Exception: " + exception); }
-        public static void LogException(Exception exception, Object context) { LogException(exception); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default(Color), float duration = 0f) { }
-        public static void DrawRay(Vector3 a, Vector3 d, Color c = default(Color), float duration = 0f) { }
-        public static bool isDebugBuild { get { return true; } }
-    }
+public static class Profiler
+{
+    public static uint GetTotalAllocatedMemory() => (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue);
+    public static int GetRuntimeMemorySize(Object o) => o is Texture t ? t.width * t.height * 4 : o == null ? 0 : 256;
+}
 
-    public static class SystemInfo
-    {
-        public static string graphicsDeviceName { get; set; } = "Stand-in Graphics";
-        public static string deviceModel { get; set; } = "PC";
-        public static string deviceUniqueIdentifier { get; set; } = "0000";
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get; set; } = 4096;
-        public static int graphicsMemorySize { get; set; } = 512;
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-    }
-
-    public static class Profiler
-    {
-        public static bool enabled;
-        public static uint GetTotalAllocatedMemory() { return (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue); }
-        public static int GetRuntimeMemorySize(Object o)
-        {
-            return o is Texture t ? t.width * t.height * 4 : o == null ? 0 : 256;
-        }
-        public static void BeginSample(string name) { }
-        public static void EndSample() { }
-    }
-
-    public static class PlayerPrefs
-    {
-        static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
-        public static void SetInt(string key, int value) { s_values[key] = value; }
-        public static void SetFloat(string key, float value) { s_values[key] = value; }
-        public static void SetString(string key, string value) { s_values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) { return s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { return s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-        public static bool HasKey(string key) { return s_values.ContainsKey(key); }
-        public static void DeleteKey(string key) { s_values.Remove(key); }
-        public static void DeleteAll() { s_values.Clear(); }
-        public static void Save() { }
-    }
+public static class PlayerPrefs
+{
+    static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+    public static void SetInt(string key, int value) => s_values[key] = value;
+    public static void SetFloat(string key, float value) => s_values[key] = value;
+    public static void SetString(string key, string value) => s_values[key] = value;
+    public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+    public static float GetFloat(string key, float defaultValue = 0f) => s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
+    public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+    public static bool HasKey(string key) => s_values.ContainsKey(key);
+    public static void DeleteKey(string key) => s_values.Remove(key);
+    public static void DeleteAll() => s_values.Clear();
+    public static void Save() { }
 }

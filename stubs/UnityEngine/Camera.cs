@@ -1,218 +1,160 @@
-// Stands in for the Unity engine: Camera (orthographic projection), colliders, Physics raycasts, LayerMask.
+// Stands in for the Unity engine: Camera (orthographic projection), colliders, Physics raycasts.
 using System;
 using System.Collections.Generic;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
+
+public class Camera : Behaviour
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
+    public float depth;
+    public int cullingMask = -1;
+    public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+    public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
+    public bool orthographic;
+    public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, fieldOfView = 60f;
+    public Rect rect = new Rect(0, 0, 1, 1);
+    public RenderTexture targetTexture;
+    public int renderCount;
+    float m_aspect = -1f;
 
-    public class Camera : Behaviour
+    public static Camera main
     {
-        public float depth;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
-        public bool orthographic;
-        public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, fieldOfView = 60f;
-        public Rect rect = new Rect(0, 0, 1, 1);
-        public RenderTexture targetTexture;
-        public bool useOcclusionCulling = true;
-        public int renderCount;
-        float m_aspect = -1f;
-
-        public static Camera main
+        get
         {
-            get
-            {
-                foreach (GameObject g in Engine.s_scene)
-                    if (!g.m_destroyed && g.CompareTag("MainCamera") && g.activeInHierarchy)
-                    {
-                        var c = g.GetComponent<Camera>();
-                        if (c != null && c.enabled) return c;
-                    }
-                return null;
-            }
-        }
-        public static Camera current { get { return null; } }
-        public static Camera[] allCameras
-        {
-            get { var l = Engine.FindLive(typeof(Camera), true).FindAll(c => ((Camera)c).enabled); return Engine.ToArray<Camera>(l); }
-        }
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
-        float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
-        float TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-        public Rect pixelRect
-        {
-            get { return new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight); }
-            set { rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight); }
-        }
-        public float pixelWidth { get { return pixelRect.width; } }
-        public float pixelHeight { get { return pixelRect.height; } }
-        public float aspect
-        {
-            get { if (m_aspect > 0f) return m_aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
-            set { m_aspect = value; }
-        }
-        public void ResetAspect() { m_aspect = -1f; }
-        public void Render() { renderCount++; }
-
-        // camera space: x right, y up, z along the view
-        Vector3 ToView(Vector3 world) { return Quaternion.Inverse(transform.rotation) * (world - transform.position); }
-        Vector3 FromView(Vector3 v) { return transform.position + transform.rotation * v; }
-
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            Vector3 v = ToView(p);
-            return new Vector3(v.x / (2f * orthographicSize * aspect) + 0.5f, v.y / (2f * orthographicSize) + 0.5f, v.z);
-        }
-        public Vector3 ViewportToWorldPoint(Vector3 p)
-        {
-            return FromView(new Vector3((p.x - 0.5f) * 2f * orthographicSize * aspect, (p.y - 0.5f) * 2f * orthographicSize, p.z));
-        }
-        public Vector3 ViewportToScreenPoint(Vector3 p)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z);
-        }
-        public Vector3 ScreenToViewportPoint(Vector3 p)
-        {
-            Rect r = pixelRect;
-            return new Vector3(r.width != 0f ? (p.x - r.x) / r.width : 0f, r.height != 0f ? (p.y - r.y) / r.height : 0f, p.z);
-        }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
-        public Ray ViewportPointToRay(Vector3 p)
-        {
-            return new Ray(ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
-        }
-        public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
-    }
-
-    public class Collider : Component
-    {
-        bool m_enabled = true;
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-        public bool isTrigger;
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        internal virtual bool Hit(Ray ray, float maxDistance, out RaycastHit hit) { hit = default(RaycastHit); return false; }
-    }
-
-    public class BoxCollider : Collider
-    {
-        public Vector3 center, size = Vector3.one;
-        public override Bounds bounds
-        {
-            get
-            {
-                var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-                Vector3 e = size * 0.5f;
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-                return b;
-            }
-        }
-
-        // slab test in the box's local space (scale included); flat boxes are hit too
-        internal override bool Hit(Ray ray, float maxDistance, out RaycastHit hit)
-        {
-            hit = default(RaycastHit);
-            Matrix4x4 w2l = transform.worldToLocalMatrix;
-            Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
-            Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            int axis = -1;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Mathf.Abs(d[i]) < 1e-9f)
-                {
-                    if (o[i] < min[i] || o[i] > max[i]) return false;
-                    continue;
-                }
-                float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
-                if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
-                if (t1 > tmin) { tmin = t1; axis = i; }
-                if (t2 < tmax) tmax = t2;
-                if (tmin > tmax) return false;
-            }
-            if (tmax < 0f) return false;
-            float t = Math.Max(tmin, 0f);
-            Vector3 world = transform.TransformPoint(o + d * t);
-            float dist = Vector3.Distance(ray.origin, world);
-            if (dist > maxDistance) return false;
-            Vector3 n = Vector3.zero;
-            if (axis >= 0) n[axis] = d[axis] > 0f ? -1f : 1f;
-            hit.point = world; hit.distance = dist; hit.collider = this;
-            hit.normal = transform.TransformDirection(n).normalized;
-            return true;
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-    }
-
-    public static class Physics
-    {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
-
-        public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, DefaultRaycastLayers); }
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(new Ray(origin, direction), distance, layerMask);
-        }
-        public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
-        {
-            var hits = new List<RaycastHit>();
             foreach (GameObject g in Engine.s_scene)
-            {
-                if (g.m_destroyed || (layerMask & (1 << g.layer)) == 0 || !g.activeInHierarchy) continue;
-                foreach (Component c in g.m_comps)
-                    if (c is Collider col && !col.m_destroyed && col.enabled && col.Hit(ray, distance, out RaycastHit h)) hits.Add(h);
-            }
-            hits.Sort((a, b) => a.distance.CompareTo(b.distance));
-            return hits.ToArray();
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
-        {
-            RaycastHit[] all = RaycastAll(ray, distance, layerMask);
-            hitInfo = all.Length > 0 ? all[0] : default(RaycastHit);
-            return all.Length > 0;
-        }
-        public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return RaycastAll(ray, distance, layerMask).Length > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
+                if (!g.m_destroyed && g.CompareTag("MainCamera") && g.activeInHierarchy)
+                {
+                    var c = g.GetComponent<Camera>();
+                    if (c != null && c.enabled) return c;
+                }
+            return null;
         }
     }
-
-    public struct LayerMask
+    float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
+    float TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+    public Rect pixelRect
     {
-        static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        int m_Mask;
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask m) { return m.m_Mask; }
-        public static implicit operator LayerMask(int i) { return new LayerMask { m_Mask = i }; }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < s_names.Length ? s_names[layer] : ""; }
-        public static int NameToLayer(string name)
+        get { return new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight); }
+        set { rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight); }
+    }
+    public float pixelWidth => pixelRect.width;
+    public float pixelHeight => pixelRect.height;
+    public float aspect
+    {
+        get { if (m_aspect > 0f) return m_aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
+        set { m_aspect = value; }
+    }
+    public void Render() => renderCount++;
+
+    // camera space: x right, y up, z along the view
+    Vector3 ToView(Vector3 world) { return Quaternion.Inverse(transform.rotation) * (world - transform.position); }
+    Vector3 FromView(Vector3 v) { return transform.position + transform.rotation * v; }
+
+    public Vector3 WorldToViewportPoint(Vector3 p)
+    {
+        Vector3 v = ToView(p);
+        return new Vector3(v.x / (2f * orthographicSize * aspect) + 0.5f, v.y / (2f * orthographicSize) + 0.5f, v.z);
+    }
+    public Vector3 ViewportToWorldPoint(Vector3 p) => FromView(new Vector3((p.x - 0.5f) * 2f * orthographicSize * aspect, (p.y - 0.5f) * 2f * orthographicSize, p.z));
+    public Vector3 ViewportToScreenPoint(Vector3 p)
+    {
+        Rect r = pixelRect;
+        return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z);
+    }
+    public Vector3 ScreenToViewportPoint(Vector3 p)
+    {
+        Rect r = pixelRect;
+        return new Vector3(r.width != 0f ? (p.x - r.x) / r.width : 0f, r.height != 0f ? (p.y - r.y) / r.height : 0f, p.z);
+    }
+    public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
+    public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
+    public Ray ViewportPointToRay(Vector3 p) => new Ray(ViewportToWorldPoint(new Vector3(p.x, p.y, nearClipPlane)), transform.forward);
+    public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
+}
+
+public class Collider : Component
+{
+    bool m_enabled = true;
+    public bool enabled { get => m_enabled; set => m_enabled = value; }
+    public bool isTrigger;
+    public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    internal virtual bool Hit(Ray ray, float maxDistance, out RaycastHit hit) { hit = default(RaycastHit); return false; }
+}
+
+public class BoxCollider : Collider
+{
+    public Vector3 center, size = Vector3.one;
+    public override Bounds bounds
+    {
+        get
         {
-            int i = Array.IndexOf(s_names, name);
-            return string.IsNullOrEmpty(name) ? -1 : i;
-        }
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
+            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            Vector3 e = size * 0.5f;
+            for (int i = 0; i < 8; i++)
+                b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
+            return b;
         }
     }
+
+    // slab test in the box's local space (scale included); flat boxes are hit too
+    internal override bool Hit(Ray ray, float maxDistance, out RaycastHit hit)
+    {
+        hit = default(RaycastHit);
+        Matrix4x4 w2l = transform.worldToLocalMatrix;
+        Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
+        Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
+        float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+        int axis = -1;
+        for (int i = 0; i < 3; i++)
+        {
+            if (Mathf.Abs(d[i]) < 1e-9f)
+            {
+                if (o[i] < min[i] || o[i] > max[i]) return false;
+                continue;
+            }
+            float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
+            if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
+            if (t1 > tmin) { tmin = t1; axis = i; }
+            if (t2 < tmax) tmax = t2;
+            if (tmin > tmax) return false;
+        }
+        if (tmax < 0f) return false;
+        float t = Math.Max(tmin, 0f);
+        Vector3 world = transform.TransformPoint(o + d * t);
+        float dist = Vector3.Distance(ray.origin, world);
+        if (dist > maxDistance) return false;
+        Vector3 n = Vector3.zero;
+        if (axis >= 0) n[axis] = d[axis] > 0f ? -1f : 1f;
+        hit.point = world; hit.distance = dist; hit.collider = this;
+        hit.normal = transform.TransformDirection(n).normalized;
+        return true;
+    }
+}
+
+public static class Physics
+{
+    public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
+
+    // enabled colliders on active objects, nearest first
+    public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+    {
+        var hits = new List<RaycastHit>();
+        foreach (GameObject g in Engine.s_scene)
+        {
+            if (g.m_destroyed || (layerMask & (1 << g.layer)) == 0 || !g.activeInHierarchy) continue;
+            foreach (Component c in g.m_comps)
+                if (c is Collider col && !col.m_destroyed && col.enabled && col.Hit(ray, distance, out RaycastHit h)) hits.Add(h);
+        }
+        hits.Sort((a, b) => a.distance.CompareTo(b.distance));
+        return hits.ToArray();
+    }
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+    {
+        RaycastHit[] all = RaycastAll(ray, distance, layerMask);
+        hitInfo = all.Length > 0 ? all[0] : default(RaycastHit);
+        return all.Length > 0;
+    }
+    public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => RaycastAll(ray, distance, layerMask).Length > 0;
 }

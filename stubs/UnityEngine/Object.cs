@@ -4,215 +4,214 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+
+public class Object
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
+    static int s_nextId;
+    // every live object, weakly held (FindObjectsOfTypeAll)
+    internal static List<WeakReference<Object>> s_all = new List<WeakReference<Object>>();
+    int m_id;
+    string m_name = "";
+    internal bool m_destroyed;
+    public HideFlags hideFlags;
 
-    public class Object
+    public Object()
     {
-        static int s_nextId;
-        // every live object, weakly held (FindObjectsOfTypeAll)
-        internal static List<WeakReference<Object>> s_all = new List<WeakReference<Object>>();
-        int m_id;
-        string m_name = "";
-        internal bool m_destroyed;
-        public HideFlags hideFlags;
-
-        public Object()
-        {
-            m_id = ++s_nextId;
-            if (s_all.Count > 4096 && s_all.Count % 4096 == 0) s_all.RemoveAll(w => !w.TryGetTarget(out _));
-            s_all.Add(new WeakReference<Object>(this));
-        }
-
-        public virtual string name { get { return m_name; } set { m_name = value; } }
-        public int GetInstanceID() { return m_id; }
-        public override int GetHashCode() { return m_id; }
-        public override bool Equals(object o) { return o is Object obj ? this == obj : (o == null && m_destroyed); }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
-        internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
-        public static bool operator ==(Object a, Object b)
-        {
-            bool an = IsNull(a), bn = IsNull(b);
-            if (an || bn) return an && bn;
-            return ReferenceEquals(a, b);
-        }
-        public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
-        // ---- Instantiate ----
-        public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
-
-        internal virtual Object CopyAsset() { return (Object)MemberwiseClone(); }
-
-        static Object Clone(Object original, bool pose, Vector3 pos, Quaternion rot)
-        {
-            if (IsNull(original)) throw new ArgumentException("The thing you want to instantiate is null.");
-            GameObject src = original as GameObject ?? (original as Component)?.m_go;
-            if (src == null)
-            {
-                Object copy = original.CopyAsset();
-                copy.m_id = ++s_nextId;
-                s_all.Add(new WeakReference<Object>(copy));
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
-            var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            GameObject root = CloneTree(src, map);
-            foreach (var kv in map)
-                if (kv.Key is Component c && !(c is Transform)) { CopyFields(c, kv.Value, map, 0); ((Component)kv.Value).OnCloned(); }
-            root.name = src.name + "(Clone)";
-            if (pose) { root.transform.localPosition = pos; root.transform.localRotation = rot; }
-            Engine.AddToScene(root);
-            Engine.Activate(root);
-            return original is Component ? map[original] : root;
-        }
-
-        static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
-        {
-            var g = new GameObject(src.name, false);
-            g.m_active = src.m_active; g.tag = src.tag; g.layer = src.layer; g.isStatic = src.isStatic;
-            map[src] = g;
-            Transform st = src.transform, dt = g.transform;
-            dt.m_lp = st.m_lp; dt.m_lr = st.m_lr; dt.m_ls = st.m_ls;
-            map[st] = dt;
-            for (int i = 1; i < src.m_comps.Count; i++)
-            {
-                Component c = src.m_comps[i];
-                if (c.m_destroyed) continue;
-                var nc = (Component)Activator.CreateInstance(c.GetType(), true);
-                nc.m_go = g; g.m_comps.Add(nc); map[c] = nc;
-            }
-            foreach (Transform ch in st.m_children)
-            {
-                if (ch.m_destroyed) continue;
-                GameObject cc = CloneTree(ch.m_go, map);
-                cc.transform.m_parent = dt; dt.m_children.Add(cc.transform);
-            }
-            return g;
-        }
-
-        const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-        // Engine types copy their whole state; scripts copy public and [SerializeField] fields of serializable types.
-        static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
-        {
-            for (Type t = src.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                bool engine = t.Namespace == "UnityEngine";
-                foreach (FieldInfo f in t.GetFields(AllInstance))
-                {
-                    if (f.IsInitOnly || !engine && f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    if (!engine && !((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType))) continue;
-                    object v = f.GetValue(src);
-                    if (v is Delegate) continue;
-                    f.SetValue(dst, CopyValue(v, map, depth, engine));
-                }
-            }
-        }
-
-        static bool Serializable(Type t)
-        {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Serializable(t.GetElementType());
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
-                && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
-        }
-
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth, bool engine)
-        {
-            if (v == null || v is string || v.GetType().IsValueType) return v;
-            if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
-            if (v is Array a)
-            {
-                var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth, engine), i);
-                return na;
-            }
-            Type t = v.GetType();
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                var nl = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) nl.Add(CopyValue(e, map, depth, engine));
-                return nl;
-            }
-            if (engine || depth > 8 || !Serializable(t)) return v;
-            object n = Activator.CreateInstance(t, true);
-            CopyFields(v, n, map, depth + 1);
-            return n;
-        }
-
-        // ---- Destroy ----
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (IsNull(obj)) return;
-            Engine.s_destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
-        }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject g = target as GameObject ?? (target as Component)?.m_go;
-            if (g != null) g.transform.root.gameObject.m_dontDestroy = true;
-        }
-
-        // ---- Find ----
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in Engine.FindLive(type, true)) return o;
-            return null;
-        }
-        public static T[] FindObjectsOfType<T>() where T : Object { return Engine.ToArray<T>(Engine.FindLive(typeof(T), true)); }
-        public static Object[] FindObjectsOfType(Type type) { return Engine.FindLive(type, true).ToArray(); }
+        m_id = ++s_nextId;
+        if (s_all.Count > 4096 && s_all.Count % 4096 == 0) s_all.RemoveAll(w => !w.TryGetTarget(out _));
+        s_all.Add(new WeakReference<Object>(this));
     }
 
-    public class ScriptableObject : Object
+    public virtual string name { get => m_name; set => m_name = value; }
+    public int GetInstanceID() => m_id;
+    public override int GetHashCode() => m_id;
+    public override bool Equals(object o) => o is Object obj ? this == obj : (o == null && m_destroyed);
+    public override string ToString() => name + " (" + GetType().FullName + ")";
+
+    internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.m_destroyed;
+    public static bool operator ==(Object a, Object b)
     {
-        public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
-        public static ScriptableObject CreateInstance(string typeName) { return CreateInstance(Engine.FindType(typeName)); }
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+        bool an = IsNull(a), bn = IsNull(b);
+        if (an || bn) return an && bn;
+        return ReferenceEquals(a, b);
+    }
+    public static bool operator !=(Object a, Object b) => !(a == b);
+    public static implicit operator bool(Object o) => !IsNull(o);
+
+    // ---- Instantiate ----
+    public static Object Instantiate(Object original) => Clone(original, false, Vector3.zero, Quaternion.identity);
+    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, true, position, rotation);
+    public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
+
+    internal virtual Object CopyAsset() => (Object)MemberwiseClone();
+
+    static Object Clone(Object original, bool pose, Vector3 pos, Quaternion rot)
+    {
+        if (IsNull(original)) throw new ArgumentException("The thing you want to instantiate is null.");
+        GameObject src = original as GameObject ?? (original as Component)?.m_go;
+        if (src == null)
+        {
+            Object copy = original.CopyAsset();
+            copy.m_id = ++s_nextId;
+            s_all.Add(new WeakReference<Object>(copy));
+            copy.name = original.name + "(Clone)";
+            return copy;
+        }
+        var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+        GameObject root = CloneTree(src, map);
+        foreach (var kv in map)
+            if (kv.Key is Component c && !(c is Transform)) { CopyFields(c, kv.Value, map, 0); ((Component)kv.Value).OnCloned(); }
+        root.name = src.name + "(Clone)";
+        if (pose) { root.transform.localPosition = pos; root.transform.localRotation = rot; }
+        Engine.AddToScene(root);
+        Engine.Activate(root);
+        return original is Component ? map[original] : root;
     }
 
-    public class TextAsset : Object
+    static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
     {
-        internal byte[] m_bytes;
-        public TextAsset() { m_bytes = new byte[0]; }
-        internal TextAsset(string name, byte[] bytes) { this.name = name; m_bytes = bytes; }
-        public byte[] bytes { get { return m_bytes; } }
-        public string text { get { return Engine.DecodeText(m_bytes); } }
-        public override string ToString() { return text; }
+        var g = new GameObject(src.name, false);
+        g.m_active = src.m_active; g.tag = src.tag; g.layer = src.layer;
+        map[src] = g;
+        Transform st = src.transform, dt = g.transform;
+        dt.m_lp = st.m_lp; dt.m_lr = st.m_lr; dt.m_ls = st.m_ls;
+        map[st] = dt;
+        for (int i = 1; i < src.m_comps.Count; i++)
+        {
+            Component c = src.m_comps[i];
+            if (c.m_destroyed) continue;
+            var nc = (Component)Activator.CreateInstance(c.GetType(), true);
+            nc.m_go = g; g.m_comps.Add(nc); map[c] = nc;
+        }
+        foreach (Transform ch in st.m_children)
+        {
+            if (ch.m_destroyed) continue;
+            GameObject cc = CloneTree(ch.m_go, map);
+            cc.transform.m_parent = dt; dt.m_children.Add(cc.transform);
+        }
+        return g;
     }
 
-    // ---- attributes ----
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
+    const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+    // Engine types copy their whole state; scripts copy public and [SerializeField] fields of serializable types.
+    static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
     {
-        public AddComponentMenu(string menuName) { } 
-        public AddComponentMenu(string menuName, int order) { }
+        for (Type t = src.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            bool engine = t.Namespace == "UnityEngine";
+            foreach (FieldInfo f in t.GetFields(AllInstance))
+            {
+                if (f.IsInitOnly || !engine && f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                if (!engine && !((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType))) continue;
+                object v = f.GetValue(src);
+                if (v is Delegate) continue;
+                f.SetValue(dst, CopyValue(v, map, depth, engine));
+            }
+        }
     }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-    public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed class RequireComponent : Attribute
+
+    static bool Serializable(Type t)
     {
-        public Type m_Type0, m_Type1, m_Type2;
-        public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
-        public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
+        if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
+        if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Serializable(t.GetElementType());
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
+        return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
+            && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
     }
+
+    static object CopyValue(object v, Dictionary<Object, Object> map, int depth, bool engine)
+    {
+        if (v == null || v is string || v.GetType().IsValueType) return v;
+        if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
+        if (v is Array a)
+        {
+            var na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+            for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth, engine), i);
+            return na;
+        }
+        Type t = v.GetType();
+        if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+        {
+            var nl = (IList)Activator.CreateInstance(t);
+            foreach (object e in (IList)v) nl.Add(CopyValue(e, map, depth, engine));
+            return nl;
+        }
+        if (engine || depth > 8 || !Serializable(t)) return v;
+        object n = Activator.CreateInstance(t, true);
+        CopyFields(v, n, map, depth + 1);
+        return n;
+    }
+
+    // ---- Destroy ----
+    public static void Destroy(Object obj) => Destroy(obj, 0f);
+    public static void Destroy(Object obj, float t)
+    {
+        if (IsNull(obj)) return;
+        Engine.s_destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+    }
+    public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+    public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
+    public static void DestroyObject(Object obj) => Destroy(obj, 0f);
+    public static void DontDestroyOnLoad(Object target)
+    {
+        GameObject g = target as GameObject ?? (target as Component)?.m_go;
+        if (g != null) g.transform.root.gameObject.m_dontDestroy = true;
+    }
+
+    // ---- Find ----
+    public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+    public static Object FindObjectOfType(Type type)
+    {
+        foreach (Object o in Engine.FindLive(type, true)) return o;
+        return null;
+    }
+    public static T[] FindObjectsOfType<T>() where T : Object { return Engine.ToArray<T>(Engine.FindLive(typeof(T), true)); }
+    public static Object[] FindObjectsOfType(Type type) => Engine.FindLive(type, true).ToArray();
+}
+
+public class ScriptableObject : Object
+{
+    public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
+    public static ScriptableObject CreateInstance(string typeName) => CreateInstance(Engine.FindType(typeName));
+    public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+}
+
+public class TextAsset : Object
+{
+    internal byte[] m_bytes;
+    public TextAsset() => m_bytes = new byte[0];
+    internal TextAsset(string name, byte[] bytes) { this.name = name; m_bytes = bytes; }
+    public byte[] bytes => m_bytes;
+    public string text => Engine.DecodeText(m_bytes);
+    public override string ToString() => text;
+}
+
+// ---- attributes ----
+[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class AddComponentMenu : Attribute
+{
+    public AddComponentMenu(string menuName) { } 
+    public AddComponentMenu(string menuName, int order) { }
+}
+[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
+[AttributeUsage(AttributeTargets.Field)]
+public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+public sealed class RequireComponent : Attribute
+{
+    public Type m_Type0, m_Type1, m_Type2;
+    public RequireComponent(Type t) => m_Type0 = t;
+    public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
+    public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
 }

@@ -2,135 +2,134 @@
 using System.Collections;
 using System.Collections.Generic;
 
-namespace UnityEngine
+namespace UnityEngine;
+
+public enum Space { World = 0, Self = 1 }
+
+public class Transform : Component, IEnumerable
 {
-    public enum Space { World = 0, Self = 1 }
+    internal Transform m_parent;
+    internal List<Transform> m_children = new List<Transform>();
+    internal Vector3 m_lp, m_ls = Vector3.one;
+    internal Quaternion m_lr = Quaternion.identity;
 
-    public class Transform : Component, IEnumerable
+    public Vector3 localPosition { get => m_lp; set => m_lp = value; }
+    public Quaternion localRotation { get => m_lr; set => m_lr = value; }
+    public Vector3 localScale { get => m_ls; set => m_ls = value; }
+    public Vector3 localEulerAngles { get => m_lr.eulerAngles; set => m_lr = Quaternion.Euler(value); }
+
+    public Transform parent { get => m_parent; set => SetParent(value, true); }
+    public void SetParent(Transform p) => SetParent(p, true);
+    public void SetParent(Transform p, bool worldPositionStays)
     {
-        internal Transform m_parent;
-        internal List<Transform> m_children = new List<Transform>();
-        internal Vector3 m_lp, m_ls = Vector3.one;
-        internal Quaternion m_lr = Quaternion.identity;
-
-        public Vector3 localPosition { get { return m_lp; } set { m_lp = value; } }
-        public Quaternion localRotation { get { return m_lr; } set { m_lr = value; } }
-        public Vector3 localScale { get { return m_ls; } set { m_ls = value; } }
-        public Vector3 localEulerAngles { get { return m_lr.eulerAngles; } set { m_lr = Quaternion.Euler(value); } }
-
-        public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        if (ReferenceEquals(p, m_parent)) return;
+        for (Transform t = p; t != null; t = t.m_parent)
+            if (t == this) { Debug.LogError("Cannot make a transform a child of itself"); return; }
+        Vector3 wp = position, ws = lossyScale;
+        Quaternion wr = rotation;
+        bool was = m_go.activeInHierarchy;
+        if (m_parent != null) m_parent.m_children.Remove(this);
+        m_parent = p;
+        if (p != null) p.m_children.Add(this);
+        if (worldPositionStays)
         {
-            if (ReferenceEquals(p, m_parent)) return;
-            for (Transform t = p; t != null; t = t.m_parent)
-                if (t == this) { Debug.LogError("Cannot make a transform a child of itself"); return; }
-            Vector3 wp = position, ws = lossyScale;
-            Quaternion wr = rotation;
-            bool was = m_go.activeInHierarchy;
-            if (m_parent != null) m_parent.m_children.Remove(this);
-            m_parent = p;
-            if (p != null) p.m_children.Add(this);
-            if (worldPositionStays)
-            {
-                position = wp; rotation = wr;
-                Vector3 ps = p != null ? p.lossyScale : Vector3.one;
-                m_ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-            }
-            Engine.HierarchyChanged(m_go, was);
+            position = wp; rotation = wr;
+            Vector3 ps = p != null ? p.lossyScale : Vector3.one;
+            m_ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
         }
-        static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                var m = Matrix4x4.TRS(m_lp, m_lr, m_ls);
-                return m_parent == null ? m : m_parent.localToWorldMatrix * m;
-            }
-        }
-        public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-
-        public Vector3 position
-        {
-            get { return m_parent == null ? m_lp : m_parent.TransformPoint(m_lp); }
-            set { m_lp = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
-        }
-        public Quaternion rotation
-        {
-            get { return m_parent == null ? m_lr : m_parent.rotation * m_lr; }
-            set { m_lr = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
-        }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 lossyScale { get { return m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls); } }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-
-        public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-        public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-        }
-        public void Translate(Vector3 t) { Translate(t, Space.Self); }
-        public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-        public void Rotate(Vector3 euler) { Rotate(euler, Space.Self); }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 euler, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(euler);
-            if (relativeTo == Space.Self) m_lr = m_lr * q; else rotation = q * rotation;
-        }
-        public void Rotate(Vector3 axis, float angle) { m_lr = m_lr * Quaternion.AngleAxis(angle, axis); }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
-        public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
-        public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (Transform t in m_children.ToArray()) t.parent = null; }
-        public int GetSiblingIndex() { return m_parent == null ? 0 : m_parent.m_children.IndexOf(this); }
-        public void SetSiblingIndex(int i)
-        {
-            if (m_parent == null) return;
-            var l = m_parent.m_children; l.Remove(this); l.Insert(Mathf.Clamp(i, 0, l.Count), this);
-        }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                if (part.Length == 0) continue;
-                Transform next = null;
-                foreach (Transform c in t.m_children) if (!c.m_destroyed && c.m_go.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-        public Transform FindChild(string name) { return Find(name); }
-        public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
+        Engine.HierarchyChanged(m_go, was);
     }
+    static float Div(float a, float b) => b == 0f ? 0f : a / b;
+
+    public Matrix4x4 localToWorldMatrix
+    {
+        get
+        {
+            var m = Matrix4x4.TRS(m_lp, m_lr, m_ls);
+            return m_parent == null ? m : m_parent.localToWorldMatrix * m;
+        }
+    }
+    public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+    public Vector3 position
+    {
+        get { return m_parent == null ? m_lp : m_parent.TransformPoint(m_lp); }
+        set { m_lp = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+    }
+    public Quaternion rotation
+    {
+        get { return m_parent == null ? m_lr : m_parent.rotation * m_lr; }
+        set { m_lr = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+    }
+    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+    public Vector3 lossyScale => m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls);
+
+    public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+    public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+    public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+
+    public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
+    public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+    public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
+    public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+    public Vector3 TransformDirection(Vector3 d) => rotation * d;
+    public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
+    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+    public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
+    public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
+
+    public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+    public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+    public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+    {
+        Vector3 d = worldPosition - position;
+        if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+    }
+    public void Translate(Vector3 t) => Translate(t, Space.Self);
+    public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
+    public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+    public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
+    public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
+    public void Rotate(Vector3 euler, Space relativeTo)
+    {
+        Quaternion q = Quaternion.Euler(euler);
+        if (relativeTo == Space.Self) m_lr = m_lr * q; else rotation = q * rotation;
+    }
+    public void Rotate(Vector3 axis, float angle) => m_lr = m_lr * Quaternion.AngleAxis(angle, axis);
+    public void RotateAround(Vector3 point, Vector3 axis, float angle)
+    {
+        Quaternion q = Quaternion.AngleAxis(angle, axis);
+        position = point + q * (position - point);
+        rotation = q * rotation;
+    }
+
+    public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+    public int childCount => m_children.Count;
+    public Transform GetChild(int index) => m_children[index];
+    public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
+    public void DetachChildren() { foreach (Transform t in m_children.ToArray()) t.parent = null; }
+    public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
+    public void SetSiblingIndex(int i)
+    {
+        if (m_parent == null) return;
+        var l = m_parent.m_children; l.Remove(this); l.Insert(Mathf.Clamp(i, 0, l.Count), this);
+    }
+    public void SetAsFirstSibling() => SetSiblingIndex(0);
+    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+    public Transform Find(string name)
+    {
+        Transform t = this;
+        foreach (string part in name.Split('/'))
+        {
+            if (part.Length == 0) continue;
+            Transform next = null;
+            foreach (Transform c in t.m_children) if (!c.m_destroyed && c.m_go.name == part) { next = c; break; }
+            if (next == null) return null;
+            t = next;
+        }
+        return t;
+    }
+    public Transform FindChild(string name) => Find(name);
+    public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 }
