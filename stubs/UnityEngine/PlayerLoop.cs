@@ -319,12 +319,20 @@ internal static class Engine
     {
         try
         {
-            if (!co.m_routine.MoveNext()) { co.m_done = true; return; }
+            if (!co.m_routine.MoveNext()) { Finish(co); return; }
         }
-        catch (Exception ex) { co.m_done = true; Debug.LogException(ex); return; }
+        catch (Exception ex) { Debug.LogException(ex); Finish(co); return; }
         co.m_wait = co.m_routine.Current;
         co.m_waitFrame = Time.frameCount;
         if (co.m_wait is WaitForSeconds w) co.m_waitUntil = Time.s_time + w.m_seconds;
+    }
+
+    // a coroutine waiting on a finished one resumes in the same pass
+    static void Finish(Coroutine co)
+    {
+        co.m_done = true;
+        foreach (Coroutine w in s_coroutines.ToArray())
+            if (w.m_wait == co && !w.m_done && Time.frameCount > w.m_waitFrame && !Object.IsNull(w.m_owner)) Step(w);
     }
 
     static bool Ready(Coroutine co)
