@@ -129,10 +129,7 @@ public static class Resources
     // live scene objects and loaded assets of the type, as an array of that type
     public static Object[] FindObjectsOfTypeAll(Type type)
     {
-        var l = new List<Object>();
-        Object.s_all.RemoveAll(w => !w.TryGetTarget(out _));
-        foreach (var w in Object.s_all)
-            if (w.TryGetTarget(out Object o) && !o.m_destroyed && type.IsInstanceOfType(o)) l.Add(o);
+        List<Object> l = Engine.FindLive(type, false);
         Array a = Array.CreateInstance(type, l.Count);
         for (int i = 0; i < l.Count; i++) a.SetValue(l[i], i);
         return (Object[])a;

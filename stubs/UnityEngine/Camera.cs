@@ -16,7 +16,6 @@ public class Camera : Behaviour
     public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, fieldOfView = 60f;
     public Rect rect = new Rect(0, 0, 1, 1);
     public RenderTexture targetTexture;
-    public int renderCount;
     float m_aspect = -1f;
 
     public static Camera main
@@ -32,21 +31,20 @@ public class Camera : Behaviour
             return null;
         }
     }
-    float TargetWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
-    float TargetHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
+    float TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
+    float TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
     public Rect pixelRect
     {
-        get { return new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight); }
-        set { rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight); }
+        get => new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight);
+        set => rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight);
     }
     public float pixelWidth => pixelRect.width;
     public float pixelHeight => pixelRect.height;
     public float aspect
     {
         get { if (m_aspect > 0f) return m_aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
-        set { m_aspect = value; }
+        set => m_aspect = value;
     }
-    public void Render() => renderCount++;
 
     // camera space: x right, y up, z along the view
     Vector3 ToView(Vector3 world) { return Quaternion.Inverse(transform.rotation) * (world - transform.position); }

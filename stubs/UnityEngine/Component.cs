@@ -40,7 +40,7 @@ public class Behaviour : Component
     internal bool m_enabled = true;
     public bool enabled
     {
-        get { return m_enabled; }
+        get => m_enabled;
         set
         {
             if (m_enabled == value) return;

@@ -6,8 +6,6 @@ using System.Reflection;
 
 namespace UnityEngine;
 
-public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSave = 52, HideAndDontSave = 61 }
-
 public class Object
 {
     static int s_nextId;
@@ -16,9 +14,9 @@ public class Object
     int m_id;
     string m_name = "";
     internal bool m_destroyed;
-    public HideFlags hideFlags;
 
-    public Object()
+    public Object() => Register();
+    void Register()
     {
         m_id = ++s_nextId;
         if (s_all.Count > 4096 && s_all.Count % 4096 == 0) s_all.RemoveAll(w => !w.TryGetTarget(out _));
@@ -46,7 +44,7 @@ public class Object
     public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, true, position, rotation);
     public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
 
-    internal virtual Object CopyAsset() => (Object)MemberwiseClone();
+    internal virtual Object CopyAsset() { var c = (Object)MemberwiseClone(); c.Register(); return c; }
 
     static Object Clone(Object original, bool pose, Vector3 pos, Quaternion rot)
     {
@@ -55,15 +53,18 @@ public class Object
         if (src == null)
         {
             Object copy = original.CopyAsset();
-            copy.m_id = ++s_nextId;
-            s_all.Add(new WeakReference<Object>(copy));
             copy.name = original.name + "(Clone)";
             return copy;
         }
         var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
         GameObject root = CloneTree(src, map);
         foreach (var kv in map)
-            if (kv.Key is Component c && !(c is Transform)) { CopyFields(c, kv.Value, map, 0); ((Component)kv.Value).OnCloned(); }
+            if (kv.Key is Component c && !(c is Transform))
+            {
+                CopyFields(c, kv.Value, map, 0);
+                if (c is Behaviour b) ((Behaviour)kv.Value).m_enabled = b.m_enabled;
+                ((Component)kv.Value).OnCloned();
+            }
         root.name = src.name + "(Clone)";
         if (pose) { root.transform.localPosition = pos; root.transform.localRotation = rot; }
         Engine.AddToScene(root);
@@ -194,19 +195,13 @@ public class TextAsset : Object
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
 [AttributeUsage(AttributeTargets.Class)]
 public sealed class AddComponentMenu : Attribute
 {
-    public AddComponentMenu(string menuName) { } 
-    public AddComponentMenu(string menuName, int order) { }
+    public AddComponentMenu(string menuName, int order = 0) { }
 }
 [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-[AttributeUsage(AttributeTargets.Field)]
-public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 public sealed class RequireComponent : Attribute
 {

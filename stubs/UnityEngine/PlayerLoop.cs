@@ -91,19 +91,18 @@ internal static class Engine
         return a;
     }
 
-    // live objects of a type: scene components/objects (active ones when activeOnly), else any live object
-    internal static List<Object> FindLive(Type type, bool activeOnly)
+    // scene objects/components on active objects, or (other types, or all) any live object
+    internal static List<Object> FindLive(Type type, bool sceneActive)
     {
         var l = new List<Object>();
-        bool sceneKind = typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsInterface;
-        if (sceneKind)
+        if (sceneActive && (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject) || type.IsInterface))
         {
             foreach (GameObject g in s_scene)
-            {
-                if (g.m_destroyed || activeOnly && !g.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(g)) l.Add(g);
-                foreach (Component c in g.m_comps) if (!c.m_destroyed && type.IsInstanceOfType(c)) l.Add(c);
-            }
+                if (!g.m_destroyed && g.activeInHierarchy)
+                {
+                    if (type.IsInstanceOfType(g)) l.Add(g);
+                    foreach (Component c in g.m_comps) if (!c.m_destroyed && type.IsInstanceOfType(c)) l.Add(c);
+                }
             return l;
         }
         Object.s_all.RemoveAll(w => !w.TryGetTarget(out _));

@@ -53,30 +53,25 @@ public class Transform : Component, IEnumerable
 
     public Vector3 position
     {
-        get { return m_parent == null ? m_lp : m_parent.TransformPoint(m_lp); }
-        set { m_lp = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+        get => m_parent == null ? m_lp : m_parent.TransformPoint(m_lp);
+        set => m_lp = m_parent == null ? value : m_parent.InverseTransformPoint(value);
     }
     public Quaternion rotation
     {
-        get { return m_parent == null ? m_lr : m_parent.rotation * m_lr; }
-        set { m_lr = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+        get => m_parent == null ? m_lr : m_parent.rotation * m_lr;
+        set => m_lr = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
     }
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls);
 
     public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-    public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
-    public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+    public Vector3 up => rotation * Vector3.up;
+    public Vector3 right => rotation * Vector3.right;
 
     public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-    public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
     public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-    public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
     public Vector3 TransformDirection(Vector3 d) => rotation * d;
-    public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
     public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-    public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-    public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
 
     public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
     public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -85,37 +80,16 @@ public class Transform : Component, IEnumerable
         Vector3 d = worldPosition - position;
         if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
     }
-    public void Translate(Vector3 t) => Translate(t, Space.Self);
-    public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
-    public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-    public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-    public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-    public void Rotate(Vector3 euler, Space relativeTo)
+    public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
     {
         Quaternion q = Quaternion.Euler(euler);
         if (relativeTo == Space.Self) m_lr = m_lr * q; else rotation = q * rotation;
-    }
-    public void Rotate(Vector3 axis, float angle) => m_lr = m_lr * Quaternion.AngleAxis(angle, axis);
-    public void RotateAround(Vector3 point, Vector3 axis, float angle)
-    {
-        Quaternion q = Quaternion.AngleAxis(angle, axis);
-        position = point + q * (position - point);
-        rotation = q * rotation;
     }
 
     public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
     public int childCount => m_children.Count;
     public Transform GetChild(int index) => m_children[index];
     public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
-    public void DetachChildren() { foreach (Transform t in m_children.ToArray()) t.parent = null; }
-    public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-    public void SetSiblingIndex(int i)
-    {
-        if (m_parent == null) return;
-        var l = m_parent.m_children; l.Remove(this); l.Insert(Mathf.Clamp(i, 0, l.Count), this);
-    }
-    public void SetAsFirstSibling() => SetSiblingIndex(0);
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
     public Transform Find(string name)
     {

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Color, Color32, Rect, Bounds, Ray, RaycastHit.
+// Stands in for the Unity engine: Color, Rect, Bounds, Ray, RaycastHit.
 using System;
 
 namespace UnityEngine;
@@ -20,12 +20,6 @@ public struct Color
     public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1);
     public static Color grey => gray;
     public static Color clear => new Color(0, 0, 0, 0);
-    public float grayscale => 0.299f * r + 0.587f * g + 0.114f * b;
-    public float this[int i]
-    {
-        get { return i == 0 ? r : i == 1 ? g : i == 2 ? b : a; }
-        set { if (i == 0) r = value; else if (i == 1) g = value; else if (i == 2) b = value; else a = value; }
-    }
     public static Color Lerp(Color x, Color y, float t)
     {
         t = Mathf.Clamp01(t);
@@ -44,15 +38,6 @@ public struct Color
     public override bool Equals(object o) => o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
     public override int GetHashCode() => ((Vector4)this).GetHashCode();
     public override string ToString() => string.Format("RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-}
-
-[Serializable]
-public struct Color32
-{
-    public byte r, g, b, a;
-    public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-    public static implicit operator Color32(Color c) => new Color32((byte)(Mathf.Clamp01(c.r) * 255f), (byte)(Mathf.Clamp01(c.g) * 255f), (byte)(Mathf.Clamp01(c.b) * 255f), (byte)(Mathf.Clamp01(c.a) * 255f));
 }
 
 [Serializable]
@@ -100,7 +85,6 @@ public struct Bounds
         Vector3 a = min, b = max;
         return p.x >= a.x && p.y >= a.y && p.z >= a.z && p.x <= b.x && p.y <= b.y && p.z <= b.z;
     }
-    public bool Intersects(Bounds o) => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
     public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
     public static bool operator !=(Bounds a, Bounds b) => !(a == b);
     public override bool Equals(object o) => o is Bounds b && m_Center.Equals(b.m_Center) && m_Extents.Equals(b.m_Extents);
@@ -115,7 +99,6 @@ public struct Ray
     public Vector3 origin { get => m_Origin; set => m_Origin = value; }
     public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
     public Vector3 GetPoint(float d) => m_Origin + m_Direction * d;
-    public override string ToString() => string.Format("Origin: {0}, Dir: {1}", m_Origin, m_Direction);
 }
 
 public struct RaycastHit
