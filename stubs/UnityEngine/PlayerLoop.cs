@@ -34,7 +34,7 @@ public static class PlayerLoop
         return done();
     }
 
-    // Clears the scene without lifecycle calls; PlayerPrefs and host settings stay.
+    // Clears the scene and its records without lifecycle calls; PlayerPrefs and host settings stay.
     public static void Reset()
     {
         foreach (GameObject g in Engine.s_scene.ToArray())
@@ -49,6 +49,9 @@ public static class PlayerLoop
         GUI.ResetState();
         Debug.logged.Clear();
         AndroidJavaObject.calls.Clear();
+        RenderTexture.s_free.Clear();
+        StaticBatchingUtility.combined.Clear();
+        LightmapSettings.lightmaps = new LightmapData[0];
     }
 }
 

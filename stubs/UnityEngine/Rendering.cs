@@ -150,7 +150,7 @@ public class Texture2D : Texture
 
 public class RenderTexture : Texture
 {
-    static readonly List<RenderTexture> s_free = new List<RenderTexture>();
+    internal static readonly List<RenderTexture> s_free = new List<RenderTexture>();
     public int depth { get; set; }
     public RenderTextureFormat format { get; set; }
     public int antiAliasing { get; set; } = 1;
