@@ -61,19 +61,21 @@ namespace HTMLEngine
 
 	public static class HtEngine
 	{
-		public static HtLogger Logger { get; private set; }
-		public static HtDevice Device { get; private set; }
+		static HtLogger Logger;
+		static HtDevice Device;
+		// Kept for hosts that show hover and pressed states; nothing here has a pointer to hover.
 		public static HtColor LinkHoverColor;
 		public static float LinkPressedFactor;
-		public static HtColor DefaultColor = new HtColor(255, 255, 255, 255);
-		public static string DefaultFontFace = "default";
-		public static int DefaultFontSize = 16;
+		// Text outside any <font> tag: white, in the device's "default" face at size 16.
+		static readonly HtColor DefaultColor = new HtColor(255, 255, 255, 255);
+		const string DefaultFontFace = "default";
+		const int DefaultFontSize = 16;
 
 		public static void RegisterLogger(HtLogger logger) { Logger = logger; }
 
 		public static void RegisterDevice(HtDevice device) { Device = device; }
 
-		public static void Log(HtLogLevel level, string message)
+		internal static void Log(HtLogLevel level, string message)
 		{
 			if (Logger != null) Logger.Log(level, message);
 		}

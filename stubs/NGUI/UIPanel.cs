@@ -69,7 +69,7 @@ public class UIScrollView : MonoBehaviour
 	Bounds mBounds;
 
 	// Bounds of the widgets below this object, in its local space; kept until InvalidateBounds.
-	public Bounds bounds
+	Bounds bounds
 	{
 		get
 		{

@@ -10,7 +10,7 @@ public class UIWidget : MonoBehaviour
 	public Color color = Color.white;
 
 	// The rect's four corners in world space: bottom-left, top-left, top-right, bottom-right.
-	public Vector3[] worldCorners
+	internal Vector3[] worldCorners
 	{
 		get
 		{
