@@ -22,6 +22,7 @@ public class GameStart : MonoBehaviour
         PlatformDefines.instance.PrintPlatformDefines();
 
         Application.targetFrameRate = 30;  //强制30帧率
+        Ticker.Init();
 
         GameUpdate.instance.gameStart = this;
         GameDownload.instance.gameStart = this;

@@ -96,9 +96,9 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		_curLoadList = new List<string>();
 		_waitLoadList = new List<LoadOper>();
 		_curLoadCount = 0;
-		// LoadOper starts its coroutines on this shared Routine, including the one-frame model
+		// LoadOper starts its coroutines on this shared CoroutineManager, including the one-frame model
 		// delay.
-		LoadOper.routine = Routine.instance;
+		LoadOper.routine = CoroutineManager.instance;
 	}
 
 	/// <summary>
@@ -902,7 +902,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
                     //模型导入的时候需要延迟1帧，因为该资源必须实例化后才能正确的变Shader
                     if (type == ResourceType.Model)
                     {
-                        LoadOper.routine.StartCoroutine(CallbackWaitOneFrame(callBack, oper));
+                        LoadOper.routine.StartCorountine(CallbackWaitOneFrame(callBack, oper));
                     }
                     else
                     {
@@ -1079,7 +1079,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		target.RemoveEventListener ("operation_error", FHandler);
 
 		string str = "资源" + target.url + "加载失败！";
-		LogManager.LogError (str);
+		Logger.LogError (str);
 		if (Utils.debugLoad) {
 			LoadStats stats = GetLoadStatus (target.url);
 			if (stats != null) {
@@ -1197,7 +1197,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
     /// </summary>
     public void GCCollect()
     {
-        Routine.instance.StartCoroutine(IEGCCollect());
+        CoroutineManager.instance.StartCorountine(IEGCCollect());
     }
 
     /// <summary>
