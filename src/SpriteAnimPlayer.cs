@@ -95,12 +95,8 @@ public class SpriteAnimPlayer : MonoBehaviour
 			if (_tex == null)
 				_tex = gameObject.AddComponent<UITexture>();
 		}
+		// 每帧一张图
 		Sprite sprite = _frames[_index];
 		_tex.mainTexture = sprite != null ? sprite.texture : null;
-		if (sprite != null && sprite.texture != null)
-		{
-			Rect r = sprite.rect;
-			_tex.uvRect = new Rect(r.x / sprite.texture.width, r.y / sprite.texture.height, r.width / sprite.texture.width, r.height / sprite.texture.height);
-		}
 	}
 }
