@@ -34,6 +34,7 @@ public static class Program
         Application.dataPath = root + "/Data";
         Application.persistentDataPath = root + "/Cache";
         Directory.CreateDirectory(Application.persistentDataPath);
+        Directory.CreateDirectory(Application.dataPath + "/Resources");
 
         string streaming = Application.streamingAssetsPath;
         using (ZipArchive zip = ZipFile.Open(streaming + "/Assembly-CSharp.assetbundle", ZipArchiveMode.Create))
@@ -65,10 +66,14 @@ public static class Program
     public static GameObject BuildScene()
     {
         GameObject uiRoot = new GameObject("UI Root");
-        uiRoot.AddComponent<UIRoot>().activeHeight = 720;
         GameObject uiCamera = new GameObject("Camera");
         uiCamera.transform.parent = uiRoot.transform;
-        uiCamera.AddComponent<Camera>().orthographic = true;
+        Camera camera = uiCamera.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 1;
+        camera.nearClipPlane = -10;
+        camera.farClipPlane = 10;
+        uiRoot.AddComponent<UIRoot>().activeHeight = 720;
         GameObject mainCamera = new GameObject("Main Camera");
         mainCamera.tag = "MainCamera";
         mainCamera.AddComponent<Camera>();
