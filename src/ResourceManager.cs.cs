@@ -1032,15 +1032,23 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 			}
 		}
 
-		if(!_callBacks.ContainsKey(target.url))
+		// The URL's callback lists and its loading mark are taken off before any callback runs, so a
+		// request made inside a callback is served by the pool or starts a load of its own.
+		List<Action<LoadOper>> actions = _callBacks.ContainsKey(target.url) ? _callBacks[target.url] : null;
+		_callBacks.Remove(target.url);
+		_errorCallBacks.Remove(target.url);
+		if (_curLoadList.IndexOf(target.url) != -1)
+        {
+			_curLoadList.Remove(target.url);
+		}
+
+		if(actions == null)
         {
 			UnityEngine.Debug.Log("函数回调为空：" + target.url);
 		}
         else
         {
-			// Iterates over a copy, so callbacks that register or remove callbacks for this URL do
-			// not break the enumeration.
-			foreach (Action<LoadOper> action in _callBacks[target.url].ToArray())
+			foreach (Action<LoadOper> action in actions)
             {
                 RefreshShader(target.bytes);
                 if (action != null)
@@ -1056,14 +1064,6 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		//其他逻辑也请参考ResourcePool.RemoveIfEqualType
 		Singleleton<ResourcePool>.instance.RemoveIfEqualType(target);
 
-		// Clears the callback lists only after every callback has run. A request that arrives
-		// during the callbacks gets its callback added to the old list and then dropped here.
-		_callBacks.Remove(target.url);
-		_errorCallBacks.Remove(target.url);
-		if (_curLoadList.IndexOf(target.url) != -1)
-        {
-			_curLoadList.Remove(target.url);
-		}
 		// Frees the load slot and pulls the next waiting oper. The same step follows a failure in
 		// FHandler, so a failed load never blocks the queue.
 		_curLoadCount--;
@@ -1087,23 +1087,24 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 			}
 		}
 
-		if(!_errorCallBacks.ContainsKey(target.url)){
-			UnityEngine.Debug.LogError ("错误" + target.url);
-		}else {
-			// Only error callbacks run on failure. The success list is dropped without being
-			// called.
-			foreach(Action<LoadOper> action in _errorCallBacks[target.url].ToArray()){
-				if(action != null){
-					action(target);
-				}
-			}
-		}
-
+		List<Action<LoadOper>> actions = _errorCallBacks.ContainsKey(target.url) ? _errorCallBacks[target.url] : null;
 		_callBacks.Remove (target.url);
 		_errorCallBacks.Remove (target.url);
 
 		if (_curLoadList.IndexOf(target.url) != -1) {
 			_curLoadList.Remove (target.url);
+		}
+
+		if(actions == null){
+			UnityEngine.Debug.LogError ("错误" + target.url);
+		}else {
+			// Only error callbacks run on failure. The success list is dropped without being
+			// called. A request made inside an error callback starts a new load.
+			foreach(Action<LoadOper> action in actions){
+				if(action != null){
+					action(target);
+				}
+			}
 		}
 		_curLoadCount--;
 		StartLoad();
