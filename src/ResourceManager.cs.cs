@@ -632,12 +632,16 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
     public LoadOper GetLua(string luaName, Action<LoadOper> callBack)
     {
         // On Android every Lua request is served from one shared "lua.assetbundle" and luaName is
-        // not used. After the first call the stored oper is passed back directly, even if it has
-        // not finished loading.
+        // not used. After the first call the stored oper is passed back directly once it has
+        // loaded; until then the request waits on the same load.
         if (Application.platform == RuntimePlatform.Android) {
             if (luaOper == null)
             {
                 luaOper = Load(Singleleton<GameUpdate>.instance.GetAssetUrl("lua.assetbundle"), callBack, null, true, false);
+            }
+            else if (null == luaOper.bytes && null == luaOper.bundle)
+            {
+                luaOper = Load(luaOper.url, callBack, null, true, false) ?? luaOper;
             }
             else
             {
