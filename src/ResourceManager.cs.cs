@@ -246,7 +246,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 				// are then cleared so that later effect loads start with matching records.
 				foreach (string depResName in _effectDepRefCountDict.Keys)
 				{
-					Singleleton<ResourcePool>.instance.Unload(depResName,true,true,false,false);
+					Singleleton<ResourcePool>.instance.Unload(depResName,true,true,true,false);
 				}
 
 				//为防止当了资源，导致游戏在加载特效资源时，_effectDepIsLoadedDict和_effectDepRefCountDict记录不一致的问题（根据目前情况看很大概率会出现该问题）
@@ -277,8 +277,8 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		string simpleEffectResName = fullEffectResName.Substring(dirLastCharIndex + 1, extLastCharIndex - dirLastCharIndex - 1);
 
 		// Every unload request adds one to the per-effect call count and a keep request drops the
-		// entry. The bundle is released only when the last pending unload request for that path
-		// has built its effect.
+		// entry. The bundle and its pool entry are released, whatever the pool count, only when the
+		// last pending unload request for that path has built its effect.
 		if (unload == false){
 			if (_effectUnloadCallCountDict.ContainsKey(fullEffectResName)){
 				_effectUnloadCallCountDict.Remove(fullEffectResName);
@@ -396,7 +396,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 								_effectUnloadCallCountDict[fullEffectResName]--;
 								if (_effectUnloadCallCountDict[fullEffectResName] <= 0){
 									_effectUnloadCallCountDict.Remove(fullEffectResName);
-									Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,false,false);
+									Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,true,false);
 								}
 							}
 
@@ -405,12 +405,14 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 								for (int iIndex = 0; iIndex < depResPathList.Count; iIndex++) {
 									string curDepResFullPath = depResPathList[iIndex];
 									// Once the count reaches zero, both the count and the loaded
-									// flag are removed. The next effect that needs this dependency
-									// will then load it again instead of calling back with null.
+									// flag are removed and the dependency bundle leaves the pool.
+									// The next effect that needs this dependency will then load it
+									// again instead of calling back with null.
 									_effectDepRefCountDict [curDepResFullPath]--;
 									if (_effectDepRefCountDict [curDepResFullPath] <= 0) {
 										_effectDepRefCountDict.Remove (curDepResFullPath);
 										_effectDepIsLoadedDict.Remove (curDepResFullPath);
+										Singleleton<ResourcePool>.instance.Unload(curDepResFullPath,true,true,true,false);
 									}
 								}
 							}
@@ -450,7 +452,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 					_effectUnloadCallCountDict[fullEffectResName]--;
 					if (_effectUnloadCallCountDict[fullEffectResName] <= 0){
 						_effectUnloadCallCountDict.Remove(fullEffectResName);
-						Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,false,false);
+						Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,true,false);
                     }
 				}
 				return;
