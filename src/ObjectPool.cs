@@ -75,14 +75,14 @@ public class ObjectPool : Singleleton<ObjectPool>
 		}
 		else 
 		{
-			int count = 0;
+			int count = 1;
 			if( _viewCountDict.ContainsKey( name ))
 			{
 				count = _viewCountDict[name];
 			}
 			List<BaseView> list = _viewDict[name];
-			// The limit comes from _viewCountDict and is 0 when absent, so with no limit set every
-			// returned view is destroyed. A view already in the list is not added twice.
+			// The limit comes from _viewCountDict and is 1 when absent (a single cached view per
+			// name); views past it are destroyed. A view already in the list is not added twice.
 			if( list.Count >= count )
 			{
 				view.Destroy();
