@@ -246,7 +246,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 				// are then cleared so that later effect loads start with matching records.
 				foreach (string depResName in _effectDepRefCountDict.Keys)
 				{
-					Singleleton<ResourcePool>.instance.Unload(depResName,true,true,false,false);
+					Singleleton<ResourcePool>.instance.Unload(depResName,true,true,true,false);
 				}
 
 				//为防止当了资源，导致游戏在加载特效资源时，_effectDepIsLoadedDict和_effectDepRefCountDict记录不一致的问题（根据目前情况看很大概率会出现该问题）
@@ -277,8 +277,8 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		string simpleEffectResName = fullEffectResName.Substring(dirLastCharIndex + 1, extLastCharIndex - dirLastCharIndex - 1);
 
 		// Every unload request adds one to the per-effect call count and a keep request drops the
-		// entry. The bundle is released only when the last pending unload request for that path
-		// has built its effect.
+		// entry. The bundle and its pool entry are released, whatever the pool count, only when the
+		// last pending unload request for that path has built its effect.
 		if (unload == false){
 			if (_effectUnloadCallCountDict.ContainsKey(fullEffectResName)){
 				_effectUnloadCallCountDict.Remove(fullEffectResName);
@@ -396,7 +396,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 								_effectUnloadCallCountDict[fullEffectResName]--;
 								if (_effectUnloadCallCountDict[fullEffectResName] <= 0){
 									_effectUnloadCallCountDict.Remove(fullEffectResName);
-									Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,false,false);
+									Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,true,false);
 								}
 							}
 
@@ -405,12 +405,14 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 								for (int iIndex = 0; iIndex < depResPathList.Count; iIndex++) {
 									string curDepResFullPath = depResPathList[iIndex];
 									// Once the count reaches zero, both the count and the loaded
-									// flag are removed. The next effect that needs this dependency
-									// will then load it again instead of calling back with null.
+									// flag are removed and the dependency bundle leaves the pool.
+									// The next effect that needs this dependency will then load it
+									// again instead of calling back with null.
 									_effectDepRefCountDict [curDepResFullPath]--;
 									if (_effectDepRefCountDict [curDepResFullPath] <= 0) {
 										_effectDepRefCountDict.Remove (curDepResFullPath);
 										_effectDepIsLoadedDict.Remove (curDepResFullPath);
+										Singleleton<ResourcePool>.instance.Unload(curDepResFullPath,true,true,true,false);
 									}
 								}
 							}
@@ -450,7 +452,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 					_effectUnloadCallCountDict[fullEffectResName]--;
 					if (_effectUnloadCallCountDict[fullEffectResName] <= 0){
 						_effectUnloadCallCountDict.Remove(fullEffectResName);
-						Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,false,false);
+						Singleleton<ResourcePool>.instance.Unload(fullEffectResName,true,true,true,false);
                     }
 				}
 				return;
@@ -632,12 +634,16 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
     public LoadOper GetLua(string luaName, Action<LoadOper> callBack)
     {
         // On Android every Lua request is served from one shared "lua.assetbundle" and luaName is
-        // not used. After the first call the stored oper is passed back directly, even if it has
-        // not finished loading.
+        // not used. After the first call the stored oper is passed back directly once it has
+        // loaded; until then the request waits on the same load.
         if (Application.platform == RuntimePlatform.Android) {
             if (luaOper == null)
             {
                 luaOper = Load(Singleleton<GameUpdate>.instance.GetAssetUrl("lua.assetbundle"), callBack, null, true, false);
+            }
+            else if (null == luaOper.bytes && null == luaOper.bundle)
+            {
+                luaOper = Load(luaOper.url, callBack, null, true, false) ?? luaOper;
             }
             else
             {
@@ -1032,15 +1038,23 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 			}
 		}
 
-		if(!_callBacks.ContainsKey(target.url))
+		// The URL's callback lists and its loading mark are taken off before any callback runs, so a
+		// request made inside a callback is served by the pool or starts a load of its own.
+		List<Action<LoadOper>> actions = _callBacks.ContainsKey(target.url) ? _callBacks[target.url] : null;
+		_callBacks.Remove(target.url);
+		_errorCallBacks.Remove(target.url);
+		if (_curLoadList.IndexOf(target.url) != -1)
+        {
+			_curLoadList.Remove(target.url);
+		}
+
+		if(actions == null)
         {
 			UnityEngine.Debug.Log("函数回调为空：" + target.url);
 		}
         else
         {
-			// Iterates over a copy, so callbacks that register or remove callbacks for this URL do
-			// not break the enumeration.
-			foreach (Action<LoadOper> action in _callBacks[target.url].ToArray())
+			foreach (Action<LoadOper> action in actions)
             {
                 RefreshShader(target.bytes);
                 if (action != null)
@@ -1056,14 +1070,6 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		//其他逻辑也请参考ResourcePool.RemoveIfEqualType
 		Singleleton<ResourcePool>.instance.RemoveIfEqualType(target);
 
-		// Clears the callback lists only after every callback has run. A request that arrives
-		// during the callbacks gets its callback added to the old list and then dropped here.
-		_callBacks.Remove(target.url);
-		_errorCallBacks.Remove(target.url);
-		if (_curLoadList.IndexOf(target.url) != -1)
-        {
-			_curLoadList.Remove(target.url);
-		}
 		// Frees the load slot and pulls the next waiting oper. The same step follows a failure in
 		// FHandler, so a failed load never blocks the queue.
 		_curLoadCount--;
@@ -1087,23 +1093,24 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 			}
 		}
 
-		if(!_errorCallBacks.ContainsKey(target.url)){
-			UnityEngine.Debug.LogError ("错误" + target.url);
-		}else {
-			// Only error callbacks run on failure. The success list is dropped without being
-			// called.
-			foreach(Action<LoadOper> action in _errorCallBacks[target.url].ToArray()){
-				if(action != null){
-					action(target);
-				}
-			}
-		}
-
+		List<Action<LoadOper>> actions = _errorCallBacks.ContainsKey(target.url) ? _errorCallBacks[target.url] : null;
 		_callBacks.Remove (target.url);
 		_errorCallBacks.Remove (target.url);
 
 		if (_curLoadList.IndexOf(target.url) != -1) {
 			_curLoadList.Remove (target.url);
+		}
+
+		if(actions == null){
+			UnityEngine.Debug.LogError ("错误" + target.url);
+		}else {
+			// Only error callbacks run on failure. The success list is dropped without being
+			// called. A request made inside an error callback starts a new load.
+			foreach(Action<LoadOper> action in actions){
+				if(action != null){
+					action(target);
+				}
+			}
 		}
 		_curLoadCount--;
 		StartLoad();
