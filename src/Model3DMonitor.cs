@@ -339,7 +339,7 @@ public class Model3DMonitor : MonoBehaviour
         {
             _mt.viewport.fullSize = newOrthographicSize;
         }
-        Vector3 modelRootLocalPos = new Vector3(0, -modelHalfMaxHeight, 0);
+        Vector3 modelRootLocalPos = _mt.camForRenderModel.transform.position + new Vector3(0, -modelHalfMaxHeight, 0);
         float curCamDepth = (_mt.camForRenderModel.nearClipPlane + _mt.camForRenderModel.farClipPlane) / 2;
 
         modelRootLocalPos.z = _mt.camForRenderModel.transform.position.z
