@@ -86,8 +86,7 @@ public class FightEmbattleDragDropItem : UIDragDropItem
 
         RaycastHit hit;
 
-        // A drop that hits no collider skips setting swapSuccess, so DragEndChangeState does
-        // nothing.
+        // A drop that hits no collider skips setting swapSuccess and DragEndChangeState.
         if (Physics.Raycast(ray, out hit))
         {
             Log.EditorLog(string.Format("raycast hit: {0}", hit.collider.gameObject.name));
@@ -112,8 +111,8 @@ public class FightEmbattleDragDropItem : UIDragDropItem
                 hit = HitSpecialCol();
             }
             swapSuccess = true;
+            DragEndChangeState(gameObject, hit.collider.gameObject);
         }
-        DragEndChangeState(gameObject, hit.collider.gameObject);
     }
 
     /// <summary>
