@@ -195,9 +195,9 @@ public class AudioManager : Singleleton<AudioManager>
 			if (obj == null)
 			{
 				obj = new GameObject (objName);
-				source = obj.AddComponent<AudioSource>();
-				_dicOtherSource.Add(objName,source);
 			}
+			source = obj.AddComponent<AudioSource>();
+			_dicOtherSource.Add(objName,source);
 		}
 		PlayAudioSound(audioName,pType,new AudioPremeter(true,volume,audioType.scene,source));
 	}
@@ -387,8 +387,8 @@ public class AudioManager : Singleleton<AudioManager>
 			else{_dicLoopAudioSource[audioName].RemoveAt(0); }
 		}
 
-		// Component.name is the game object's name, so this matches only the camera object's name.
-		if (string.Equals(audioName,_combatAudioSource.name))
+		// Stops the background music when the name is that of its clip.
+		if (_combatAudioSource.clip != null && string.Equals(audioName,_combatAudioSource.clip.name))
 		{
 			_combatAudioSource.Stop();
 		}
@@ -433,7 +433,7 @@ public class AudioManager : Singleleton<AudioManager>
 		foreach(string key in _dicLoopAudioSource.Keys)
 		{
 			List<AudioSource> list = _dicLoopAudioSource[key];
-			for(int i = 0 ; i < list.Count - 1 ; i++)
+			for(int i = 0 ; i < list.Count ; i++)
 			{
 				if (list[i].clip != null && list[i].isPlaying)
 				{
