@@ -83,6 +83,7 @@ public class UserUpdate : ITick {
     }
 
     public void Stop() {
+        mLoop = false;
         Reset();
     }
 
