@@ -179,9 +179,9 @@ public class TypeConvert {
     public static float GetPercent(string str) {
         try {
             if (str.IndexOf("%") != -1) {
-                // Only the digits directly before % count, so "12.5%" gives 0.05. A lone "%"
+                // The number directly before % counts, so "12.5%" gives 0.125. A lone "%"
                 // throws inside the try, which logs and returns 0. Text without % returns 0.
-                System.Text.RegularExpressions.Match mat = System.Text.RegularExpressions.Regex.Match(str, @"(\d*?)%");
+                System.Text.RegularExpressions.Match mat = System.Text.RegularExpressions.Regex.Match(str, @"(\d*\.?\d*)%");
                 return Convert.ToSingle(mat.Groups[1].ToString()) / 100.0f;
             }
         } catch (Exception e) {
