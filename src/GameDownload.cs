@@ -500,7 +500,7 @@ public class GameDownload : Singleleton<GameDownload>
         int intSize = 0;
         intSize = myStream.Read(btContent, 0, 512);
         
-        int downloadCountOneTime = Mathf.FloorToInt((totalSize - curSize)/512/100);
+        int downloadCountOneTime = Mathf.Max(1, Mathf.FloorToInt((totalSize - curSize)/512/100));
         int curDownloadCount = 0;
         while (intSize > 0)
         {
