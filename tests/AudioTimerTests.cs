@@ -105,7 +105,7 @@ public class AudioTimerTests
         Assert.Equal(0, PlayerPrefs.GetInt("BGSoundOn") + PlayerPrefs.GetInt("EffectSoundOn"));
         Assert.True(!music.isPlaying && music.clip == null);
 
-        // A new session reads the settings back: nothing of either kind plays.
+        // A new AudioManager reads the settings back: nothing of either kind plays.
         audio = new AudioManager();
         audio.Init(new Dictionary<int, string>(), new Dictionary<string, string[]>());
         Assert.False(audio.isBgSoundOn || audio.isEffectSoundOn);
