@@ -25,9 +25,7 @@ public class IconManager : Singleleton<IconManager>
 				string name = file.Substring(dir.Length).Replace('\\', '/');
 				if (!all && ResourcePoolConfig.residentIconList.Contains(name))
 					continue;
-				string url = Singleleton<ResourceManager>.instance.GetFullUrl("Icon/" + name);
-				if (Singleleton<ResourcePool>.instance.GetOper(url) != null)
-					Singleleton<ResourcePool>.instance.Unload(url, false, true, true);
+				Singleleton<ResourcePool>.instance.Unload(Singleleton<ResourceManager>.instance.GetFullUrl("Icon/" + name), false, true, true);
 			}
 		}
 	}

@@ -7,13 +7,14 @@ using System.Collections.Generic;
 public class TickManager : Singleleton<TickManager> {
 
 	private List<ITick> _ticks = new List<ITick>();
-	private TickCore _core;
+
+	public TickManager()
+	{
+		new GameObject("TickMgr").AddComponent<TickCore>();
+	}
 
 	public void AddTick(ITick tick)
 	{
-		// 驱动对象在第一次添加时创建，被销毁（如清场景）后再添加时重建
-		if (_core == null)
-			_core = new GameObject("TickMgr").AddComponent<TickCore>();
 		if (!_ticks.Contains(tick))
 			_ticks.Add(tick);
 	}

@@ -3,44 +3,29 @@ using System.Collections.Generic;
 namespace Easily.Ticker
 {
 	/// <summary>
-	/// 把一个ticker任务当作一个ticker运行：和Ticker.Add一样构造时执行到第一个yield，
-	/// 之后每次Execute按Ticker.Update的方式推进一步，任务结束时完成
+	/// 把一个ticker任务当作一个ticker运行：任务交给Ticker.Add（执行到第一个yield后由Ticker.Update推进），
+	/// 任务不再运行时完成
 	/// </summary>
 	public class AdapterTicker : Ticker
 	{
 		private IEnumerator<Ticker> _exec;
-		private bool _done;
 
 		public AdapterTicker(IEnumerator<Ticker> exec)
 		{
-			_exec = exec;
-			_done = !_exec.MoveNext();
+			_exec = Add(exec);
 		}
 
 		public override bool Execute()
 		{
-			if (_done)
-				return true;
-			Ticker current = _exec.Current;
-			if (current == null)
-				return _done = true;
-			// 不活动的ticker算作已完成，直接推进
-			if (current.active)
-			{
-				if (!current.Execute())
-					return false;
-				current.Destroy();
-			}
-			return _done = !_exec.MoveNext();
+			return !IsRunning(_exec);
 		}
 
 		/// <summary>
-		/// 被提前销毁时一并销毁任务当前等待的ticker
+		/// 被提前销毁时一并移除任务（及其当前等待的ticker）
 		/// </summary>
 		public override void Dispose()
 		{
-			if (!_done && _exec.Current != null)
-				_exec.Current.Destroy();
+			Remove(_exec);
 		}
 	}
 }
