@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 using Easily.Ticker;
 using UnityEngine;
@@ -9,21 +8,9 @@ using Sfx = AudioManager.audioType;
 
 public class AudioTimerTests
 {
-    // A mono 8-bit PCM wave of 1000 bytes a second: its length is ms milliseconds.
-    static void Wav(string name, int ms)
-    {
-        string path = Application.dataPath + "/Resources/Music/" + name + ".wav";
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        var w = new BinaryWriter(File.Create(path));
-        w.Write("RIFF".ToCharArray()); w.Write(36 + ms); w.Write("WAVEfmt ".ToCharArray());
-        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(1000); w.Write(1000);
-        w.Write((short)1); w.Write((short)8); w.Write("data".ToCharArray()); w.Write(ms); w.Write(new byte[ms]);
-        w.Close();
-    }
-
     static AudioManager Audio()
     {
-        foreach (string n in new[] { "UIAudio/open", "RoleAudio/v0", "RoleAudio/v1", "bgm", "rain", "wind", "mainCity" }) Wav(n, 100);
+        foreach (string n in new[] { "UIAudio/open", "RoleAudio/v0", "RoleAudio/v1", "bgm", "rain", "wind", "mainCity" }) TestScene.Wav(n, 100);
         var table = new Dictionary<int, string> { { (int)AudioManager.uiAudioType.ChestOpen, "open" } };
         var voices = new Dictionary<string, string[]> { { "Hero", new[] { "v0", "v1" } } };
         AudioManager.instance.Init(table, voices);
@@ -89,7 +76,7 @@ public class AudioTimerTests
         PlayerLoop.RunFrame();
         Assert.Equal("open", ui.lastOneShot.name);
 
-        Assert.DoesNotContain(Debug.logged, l => l.StartsWith("Exception:"));
+        TestScene.NoException();
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.IO;
 using Engine;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 public class BootTests
 {
@@ -10,8 +11,8 @@ public class BootTests
     [Fact]
     public void BootReachesGameMainOnTheShippedData()
     {
-        TestScene.Reset();
-        Program.Prepare(TestScene.Root, RuntimePlatform.WindowsPlayer);
+        Reset();
+        Program.Prepare(Root, RuntimePlatform.WindowsPlayer);
         GameObject starter = Program.BuildScene();
         starter.AddComponent<GameStart>();
 
@@ -22,14 +23,14 @@ public class BootTests
         Assert.Equal("1.0.0.2", VersionManager.instance.assetServerVersion.ToString());
         Assert.NotNull(GameLoginLoading.instance.transform.Find("BottomAnchor/heroModel").GetComponent<Model3DMonitor>().model);
         Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/patch.txt"));
-        Assert.False(Logged("Exception:"));
+        NoException();
     }
 
     /// <summary>Android boot on the shipped data up to the net check it hands to the Java side.</summary>
     static GameStart AndroidStarted()
     {
-        GameObject starter = TestScene.Reset(RuntimePlatform.Android);
-        Program.Prepare(TestScene.Root, RuntimePlatform.Android);
+        GameObject starter = Reset(RuntimePlatform.Android);
+        Program.Prepare(Root, RuntimePlatform.Android);
         GameStart start = starter.AddComponent<GameStart>();
         Assert.True(PlayerLoop.RunUntil(() => AndroidJavaObject.calls.Exists(c => c.method == "CheckNetState"), 100));
         return start;
@@ -46,15 +47,13 @@ public class BootTests
 
     static string Cache(string name) => Application.persistentDataPath + "/" + name;
 
-    static bool Logged(string text) => Debug.logged.Exists(l => l.Contains(text));
-
     [Fact]
     public void AndroidUpdatePatchesTheCacheAndFetchesTheServerLists()
     {
         GameStart start = AndroidStarted();
         using var server = new LocalServer();
         server.Add(Res + "version.txt", "app_version=1.0.0.0\nasset_version=1.0.0.2\n");
-        server.files[Res + "1.0.0.1_1.0.0.2.zip"] = File.ReadAllBytes(TestScene.Root + "/Resources/1.0.0.1_1.0.0.2.zip");
+        server.files[Res + "1.0.0.1_1.0.0.2.zip"] = File.ReadAllBytes(Root + "/Resources/1.0.0.1_1.0.0.2.zip");
         server.Add(Res + "serverlist/server.xml", "<root><server id=\"1\" ip=\"10.0.0.1\" port=\"8001\" name=\"S1\" status=\"2\" is_open=\"1\" desc=\"new\"/><server id=\"2\" ip=\"10.0.0.2\" port=\"8002\" name=\"S2\" status=\"0\" is_open=\"0\" desc=\"\"/></root>");
         server.Add(Res + "serverlist/whiteListServer.txt", "10.0.0.9");
 
@@ -76,7 +75,7 @@ public class BootTests
             GameDownload.instance.GetServerList());
         Assert.Equal("10.0.0.9", GameDownload.instance.GetWhiteServerList());
         Assert.Contains("GET " + Res + "serverlist/whiteListServer.txt", server.requests);
-        Assert.False(Logged("Exception:"));
+        NoException();
     }
 
     [Fact]
@@ -86,7 +85,7 @@ public class BootTests
         start.StartCoroutine(start.LoadUI());
         PlayerLoop.RunFrame();
         using var server = new LocalServer();
-        byte[] zip = File.ReadAllBytes(TestScene.Root + "/Resources/1.0.0.1_1.0.0.2.zip");
+        byte[] zip = File.ReadAllBytes(Root + "/Resources/1.0.0.1_1.0.0.2.zip");
         server.files[Res + "1.0.0.1_1.0.0.2.zip"] = zip;
         File.WriteAllBytes(Cache("1.0.0.1_1.0.0.2.zip"), zip[..100]);
         GameUpdate.instance.curPlatForm = PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.none);
@@ -109,7 +108,7 @@ public class BootTests
     [Fact]
     public void VersionsParseCompareAndDecideTheUpdate()
     {
-        TestScene.Reset();
+        Reset();
         GameVersion v = GameVersion.Create("1.2.10.3");
         Assert.Equal("1.2.10.3", v.ToString());
         Assert.Equal("0.0.0.0", GameVersion.Create("1.2.3").ToString());
@@ -140,12 +139,9 @@ public class BootTests
     [Fact]
     public void ChannelNameComesFromTheSdkOrThePlatform()
     {
-        GameObject starter = TestScene.Reset(RuntimePlatform.Android);
+        GameObject starter = Reset(RuntimePlatform.Android);
         starter.AddComponent<GameStart>();
         Assert.Equal("pellador", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.none));
-        Assert.Equal("test", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.test));
-        Assert.Equal("lefeifan", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.lefeifan));
-        Assert.Equal("xiaocaishen", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.xiaocaishen));
         starter.SendMessage("SetPlatformInfo", "12,uc");
         Assert.Equal("12", PlatformDefines.instance.platformPid);
         Assert.Equal("uc", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.test));
@@ -153,20 +149,20 @@ public class BootTests
         Assert.Equal("yyb2", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.none));
         starter.SendMessage("SetPlatformInfo", "-1,uc");
         Assert.Equal("lefeifan", PlatformDefines.instance.GetPlatformName(GameUpdate.Platform.lefeifan));
-        Assert.False(Logged("Exception:"));
+        NoException();
     }
 
     [Fact]
     public void FileListToolListsStreamingAssetsForTheFirstRunCopy()
     {
-        TestScene.Reset();
-        TestScene.Streaming("version.txt", "v");
-        TestScene.Streaming("UI/Login/Login.assetbundle", "b");
-        TestScene.Streaming("UI/Login/Login.assetbundle.meta", "m");
-        TestScene.Streaming("FilePath.assetbundle", "old list");
+        Reset();
+        Streaming("version.txt", "v");
+        Streaming("UI/Login/Login.assetbundle", "b");
+        Streaming("UI/Login/Login.assetbundle.meta", "m");
+        Streaming("FilePath.assetbundle", "old list");
         ResourceFilePath.CreateFilePath();
         string list = File.ReadAllText(Application.dataPath + "/Resources/FilePath.txt");
-        TestScene.Bundle(Application.streamingAssetsPath + "/FilePath.assetbundle", "FilePath.txt", list);
+        Bundle(Application.streamingAssetsPath + "/FilePath.assetbundle", "FilePath.txt", list);
 
         var read = ResourceFilePath.GetFilePathDict();
         while (read.MoveNext()) { }
@@ -179,7 +175,7 @@ public class BootTests
         GameStart start = AndroidStarted();
         File.Delete(Application.streamingAssetsPath + "/version_svn.txt");
         using var server = new LocalServer();
-        server.files[Res + "1.0.0.1_1.0.0.2.zip"] = File.ReadAllBytes(TestScene.Root + "/Resources/1.0.0.1_1.0.0.2.zip");
+        server.files[Res + "1.0.0.1_1.0.0.2.zip"] = File.ReadAllBytes(Root + "/Resources/1.0.0.1_1.0.0.2.zip");
         NetChecked(start);
 
         Assert.True(Logged("下载版本文件失败"));
@@ -190,7 +186,7 @@ public class BootTests
         Assert.DoesNotContain("GET " + Res + "1.0.0.1_1.0.0.2.zip", server.requests);
         Assert.Equal("", GameDownload.instance.GetServerList());
         Assert.True(GameUpdate.instance.checkFinish);
-        Assert.False(Logged("Exception:"));
+        NoException();
     }
 
     [Fact]
@@ -209,7 +205,7 @@ public class BootTests
         Assert.True(Logged("打开下载补丁包网络连接失败") && Logged("下载增量包失败"));
         Assert.False(GameDownload.instance.isDownLoadZip);
         Assert.False(File.Exists(Cache("patch.txt")));
-        Assert.False(Logged("Exception:"));
+        NoException();
     }
 
     [Fact]

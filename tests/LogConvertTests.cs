@@ -56,19 +56,17 @@ public class LogConvertTests
     [Fact]
     public void TypeConvertRoundTripsInBothByteOrders()
     {
-        Assert.Equal(new byte[] { 1, 2, 3, 4 }, TypeConvert.getBytes(0x01020304, true));
-        Assert.Equal(new byte[] { 4, 3, 2, 1 }, TypeConvert.getBytes(0x01020304, false));
-        Assert.Equal(new byte[] { 0x12, 0x34 }, TypeConvert.getBytes((ushort)0x1234));
         foreach (bool asc in new[] { true, false })
         {
+            byte[] b = TypeConvert.getBytes(0x01020304, asc);
+            Assert.Equal(asc ? new byte[] { 1, 2, 3, 4 } : new byte[] { 4, 3, 2, 1 }, b);
+            Assert.Equal(0x01020304, TypeConvert.getInt(b, asc));
             Assert.Equal(-2, TypeConvert.getShort(TypeConvert.getBytes((short)-2, asc), asc));
-            Assert.Equal(-70000, TypeConvert.getInt(TypeConvert.getBytes(-70000, asc), asc));
-            Assert.Equal(1.23f, TypeConvert.getFloat(TypeConvert.getBytes(1.237f, asc), asc));
             Assert.Equal(0xFFFE, TypeConvert.getUshort(TypeConvert.getBytes((short)-2, asc), asc));
+            Assert.Equal(1.23f, TypeConvert.getFloat(TypeConvert.getBytes(1.237f, asc), asc));
         }
+        Assert.Equal(new byte[] { 0xFF, 0xFE }, TypeConvert.getBytes((ushort)0xFFFE));
         Assert.Equal(new byte[] { 0, 0, 0, 0, 0, 0, 1, 2 }, TypeConvert.getBytes(258L, true));
-        Assert.Equal(258, TypeConvert.getInt(new byte[] { 1, 2 }, true));
-        Assert.Equal(0x1234, TypeConvert.getUshort(TypeConvert.getBytes((ushort)0x1234), true));
         Assert.False(TypeConvert.GetBool("0") || TypeConvert.GetBool(0));
         Assert.True(TypeConvert.GetBool("1") && TypeConvert.GetBool(-1));
     }

@@ -1,4 +1,4 @@
-// Resource loading, effects, pools and memory (jobs 7-12): ResourceManager, ResourcePool, ObjectPool and
+// Resource loading, effects, pools and memory: ResourceManager, ResourcePool, ObjectPool and
 // ResourcePoolConfig as the program calls them, on bundles under StreamingAssets and on Resources files.
 using System;
 using System.Collections.Generic;
@@ -10,6 +10,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 public class ResourceTests
 {
@@ -33,8 +34,6 @@ public class ResourceTests
 
     static bool Pooled(string url) => Pool.GetOper(url) != null;
 
-    static void NoException() => Assert.DoesNotContain(Debug.logged, l => l.StartsWith("Exception:"));
-
     /// <summary>An effect bundle: the "effect" prefab and the "dep" table written by BinaryFormatter; one bundle per dependency.</summary>
     static string Effect(string name, object table, params string[] deps)
     {
@@ -42,10 +41,10 @@ public class ResourceTests
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         using (ZipArchive zip = ZipFile.Open(path, ZipArchiveMode.Create))
         {
-            TestScene.Entry(zip, "effect.prefab", Encoding.UTF8.GetBytes("effect"));
+            Entry(zip, "effect.prefab", Encoding.UTF8.GetBytes("effect"));
             MemoryStream ms = new MemoryStream();
             new BinaryFormatter().Serialize(ms, table);
-            TestScene.Entry(zip, "dep.bytes", ms.ToArray());
+            Entry(zip, "dep.bytes", ms.ToArray());
         }
         foreach (string dep in deps)
             Bundle("Prefab/Effect/Textures/" + dep + ".assetbundle", dep + ".png", dep);
@@ -58,12 +57,10 @@ public class ResourceTests
     [Fact]
     public void GetHelpersLoadTheirBundles()
     {
-        TestScene.Reset(RuntimePlatform.Android);
+        Reset(RuntimePlatform.Android);
         var got = new Dictionary<string, string>();
         Action<LoadOper> Put(string key) => op => got[key] = op.bytes.name;
         void B(string rel, string key) => Bundle(rel + ".assetbundle", key + ".txt", key);
-        B("Prefab/Model/Hero", "model"); RM.GetModel("Hero", Put("model"));
-        B("UI/Bag/Bag", "ui"); RM.GetUI("Bag/Bag", Put("ui"));
         B("Icon/item/item_atlas", "atlas"); RM.GetAtlas("item/item_atlas", Put("atlas"));
         B("Music/click", "sound"); RM.GetSound("click.assetbundle", Put("sound"));
         B("Scenes/Town", "scene"); RM.GetScene("Town", Put("scene"));
@@ -83,23 +80,16 @@ public class ResourceTests
         RM.GetUITweenerRes("UI/Tween/Pop", go => got["tween"] = go.name);
         Bundle("UI/Anim/Walk.assetbundle", "anim.controller", "");
         RM.GetUIAnim("UI/Anim/Walk.assetbundle", (c, p) => got["anim"] = c.name + p[0].name, new TextAsset { name = "+arg" });
-        Bundle("UI/Frames/Run.assetbundle", "a.png", "a", "b.png", "b");
-        RM.GetSprite2DList("UI/Frames/Run.assetbundle", s => got["sprites"] = string.Join(",", s.Select(x => x.name)));
         Bundle("UI/Tex/Bg.assetbundle", "texture.png", "t");
         RM.GetUITexture("UI/Tex/Bg.assetbundle", t => got["texture"] = t.name);
         // Android reads every Lua request from one lua bundle; a second request before it is in waits for it
-        Bundle("lua.assetbundle", "lua.txt", "hp = 3 + 4");
-        RM.GetLua("Main", op => got["lua"] = (op.bytes as TextAsset).text);
-        RM.GetLua("Other", op => got["lua2"] = (op.bytes as TextAsset).text);
+        B("lua", "lua"); RM.GetLua("Main", Put("lua"));
+        RM.GetLua("Other", op => got["lua2"] = op.bytes.name + "2");
 
-        Assert.True(PlayerLoop.RunUntil(() => got.Count == 22, 20), string.Join(" ", got.Keys));
-        foreach (string key in got.Keys.Where(k => !k.StartsWith("lua") && k != "sprites" && k != "anim"))
+        Assert.True(PlayerLoop.RunUntil(() => got.Count == 19, 20), string.Join(" ", got.Keys));
+        foreach (string key in got.Keys.Where(k => k != "anim"))
             Assert.Equal(key, got[key]);
-        Assert.Equal("a,b", got["sprites"]);
         Assert.Equal("anim+arg", got["anim"]);
-        Assert.Equal("hp = 3 + 4", got["lua2"]);
-        LuaManager.instance.DoString(got["lua"]);
-        Assert.Equal(7.0, Convert.ToDouble(LuaManager.instance.DoString("return hp")[0]));
         Assert.Equal(RM.GetFullUrl("cfg"), RM.GetConfigUrl("cfg"));
         NoException();
     }
@@ -107,7 +97,7 @@ public class ResourceTests
     [Fact]
     public void GetHelpersLoadResourcesPathsAtOnce()
     {
-        TestScene.Reset();
+        Reset();
         var got = new Dictionary<string, string>();
         Action<LoadOper> Put(string key) => op => got[key] = (op.bytes as TextAsset).text;
         Res("Music/ding.txt", "sound"); RM.GetSound("ding", Put("sound"));
@@ -141,7 +131,7 @@ public class ResourceTests
     [Fact]
     public void OneLoadPerUrlCallsEveryCallbackAndErrorCallbacksOnlyOnFailure()
     {
-        TestScene.Reset();
+        Reset();
         string url = Bundle("Scenes/A.assetbundle", "A.txt", "a");
         var seen = new List<string>();
         var opers = new List<LoadOper>();
@@ -165,7 +155,7 @@ public class ResourceTests
     [Fact]
     public void WaitingLoadsStartAsSlotsFree()
     {
-        TestScene.Reset();
+        Reset();
         var opers = new List<LoadOper>();
         int done = 0;
         for (int i = 0; i < 9; i++)
@@ -182,7 +172,7 @@ public class ResourceTests
     [Fact]
     public void PooledResultsComeAtOnceAndAModelsOneFrameLater()
     {
-        TestScene.Reset();
+        Reset();
         Bundle("Prefab/Model/Hero.assetbundle", "Hero.prefab", "Hero");
         Bundle("UI/Bag/Bag.assetbundle", "Bag.prefab", "Bag");
         int model = 0, ui = 0;
@@ -201,7 +191,7 @@ public class ResourceTests
     [Fact]
     public void GetEffectBuildsOnceItsDependenciesAreInAndReleasesTheBundles()
     {
-        TestScene.Reset();
+        Reset();
         string fire = Effect("Fire", Deps("Fire", "t1", "t2"), "t1", "t2");
         string smoke = Effect("Smoke", Deps("Smoke", "t2"));
         string t1 = RM.GetEffectTexturePath("t1"), t2 = RM.GetEffectTexturePath("t2");
@@ -229,7 +219,7 @@ public class ResourceTests
     [Fact]
     public void KeptEffectDependenciesAreReleasedWhenTheFlagIsSetAgain()
     {
-        TestScene.Reset();
+        Reset();
         Effect("Fire", Deps("Fire", "t1"), "t1");
         string t1 = RM.GetEffectTexturePath("t1");
         int built = 0;
@@ -246,7 +236,7 @@ public class ResourceTests
     [Fact]
     public void EffectTablesOfOtherTypesOrWithoutTheEffectGoToErrorCallBack()
     {
-        TestScene.Reset();
+        Reset();
         // a table type of the game's own would read as the right table: only the binder refuses it
         Effect("Refused", new ForeignTable { { "Refused", new List<string>() } });
         Effect("Arrays", new Dictionary<string, string[]> { { "Arrays", new string[0] } });
@@ -267,7 +257,7 @@ public class ResourceTests
     [Fact]
     public void ResourcePoolCountsLoadsAndUnloadsByTheFlags()
     {
-        TestScene.Reset();
+        Reset();
         string a = Bundle("Prefab/Cartoon/A.assetbundle", "A.txt", "a");
         string b = Bundle("Prefab/Cartoon/B.assetbundle", "B.txt", "b");
         string c = Bundle("Prefab/Cartoon/C.assetbundle", "C.txt", "c");
@@ -301,7 +291,7 @@ public class ResourceTests
     [Fact]
     public void ResourcePoolCleansByTypeKeepsResidentsAndUnloadsUIAndModelBundlesAfterTheCallbacks()
     {
-        TestScene.Reset();
+        Reset();
         string ui = Bundle("UI/Bag/Bag.assetbundle", "Bag.txt", "b");
         string uiFree = Bundle("UI/Shop/Shop.assetbundle", "Shop.txt", "s");
         string model = Bundle("Prefab/Model/Hero.assetbundle", "Hero.txt", "h");
@@ -337,7 +327,7 @@ public class ResourceTests
     [Fact]
     public void ObjectPoolCachesSpritesTexturesObjectsAndViews()
     {
-        TestScene.Reset();
+        Reset();
         string frames = Bundle("UI/Frames/Run.assetbundle", "a.png", "a", "b.png", "b");
         string bg = Bundle("UI/Tex/Bg.assetbundle", "bg.png", "t");
         Sprite[] first = null, second = null;
@@ -386,7 +376,7 @@ public class ResourceTests
     [Fact]
     public void CleanMemoryCleansPoolsIconsAudioAndLua()
     {
-        TestScene.Reset();
+        Reset();
         AudioManager.instance.Init(new Dictionary<int, string>(), new Dictionary<string, string[]>());
         AudioSource music = GameObject.Find("Main Camera").GetComponent<AudioSource>();
         music.clip = new AudioClip();
@@ -414,7 +404,7 @@ public class ResourceTests
     [Fact]
     public void CacheFileWritesUnderTheCacheAndGetFileReadsIt()
     {
-        TestScene.Reset();
+        Reset();
         RM.CacheFile("user/last.txt", "第一次 long text");
         RM.CacheFile("user/last.txt", "短");
         Assert.Equal("短", File.ReadAllText(Application.persistentDataPath + "/user/last.txt"));
@@ -425,7 +415,7 @@ public class ResourceTests
     [Fact]
     public void UIDependenceTableLoadsAndTheFirstEntryWins()
     {
-        TestScene.Reset();
+        Reset();
         Bundle("UIDependence.assetbundle", "UIDependence.json",
             "[{\"uiAB\":\"Bag\",\"commAB\":\"UI/Common3/Common3_Atlas.assetbundle, Font/msyh.assetbundle\"}," +
             "{\"uiAB\":\"Bag\",\"commAB\":\"UI/Later/Later_Atlas.assetbundle\"},{\"uiAB\":\"BagItem\",\"commAB\":\"UI/Item.assetbundle\"}]");

@@ -1,12 +1,11 @@
-// Screens and widgets (jobs 19-23), built as a scene holds them and driven by frames, clicks and drags.
+// Screens and widgets, built as a scene holds them and driven by frames, clicks and drags.
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 /// <summary>Stands in for the downloaded game's movie script that PlayMovie looks up.</summary>
 public class PlayMobileTexture : MonoBehaviour { }
@@ -20,17 +19,8 @@ public class ScreenTests
     // A hero from a plain-text prefab bundle: an Animator and a body 2 units tall standing on the pivot.
     static GameObject Model()
     {
-        string path = TestScene.Bundle(TestScene.Root + "/assets/Hero.assetbundle", "Hero.prefab", Hero);
+        string path = Bundle(Root + "/assets/Hero.assetbundle", "Hero.prefab", Hero);
         return (GameObject)Object.Instantiate(new WWW(path).assetBundle.mainAsset);
-    }
-
-    static GameObject Child(GameObject parent, string name, float x, float y = 0)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.parent = parent.transform;
-        go.transform.localPosition = new Vector3(x, y, 0);
-        go.transform.localScale = Vector3.one;
-        return go;
     }
 
     // A monitor widget under the UI camera with its corners 200 x 300 apart.
@@ -62,18 +52,13 @@ public class ScreenTests
         Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
     }
 
-    static void NoException()
-    {
-        Assert.DoesNotContain(Debug.logged, l => l.StartsWith("Exception:"));
-    }
-
-    // ---- 19 Login loading screen ----
+    // ---- Login loading screen ----
 
     // The shipped loading screen under "UI Root/Camera", found there by InitLoginLoading.
     static Transform Loading()
     {
-        TestScene.Reset();
-        Program.Prepare(TestScene.Root, RuntimePlatform.WindowsPlayer);
+        Reset();
+        Program.Prepare(Root, RuntimePlatform.WindowsPlayer);
         WWW w = new WWW(Application.streamingAssetsPath + "/UI/LoginLoading/LoginLoading.assetbundle");
         GameObject go = (GameObject)Object.Instantiate(w.assetBundle.mainAsset);
         go.name = "LoginLoading";
@@ -168,12 +153,12 @@ public class ScreenTests
         NoException();
     }
 
-    // ---- 20 UI manager ----
+    // ---- UI manager ----
 
     [Fact]
     public void UIManagerGivesScreenSizeInUIPixelsOneHiddenCacheAndSameLayer()
     {
-        TestScene.Reset();
+        Reset();
         UIManager ui = UIManager.instance;
         Assert.Same(UICam, ui.uiCamera);
         Screen.width = 2400;
@@ -196,28 +181,20 @@ public class ScreenTests
         Assert.Equal(-10000f, cache.transform.localPosition.x);
 
         GameObject obj = new GameObject("obj"), target = new GameObject("target");
-        GameObject shown = Child(obj, "shown", 0), hidden = Child(obj, "hidden", 0);
+        GameObject shown = Child(obj, "shown"), hidden = Child(obj, "hidden");
         hidden.SetActive(false);
         target.layer = 5;
         ui.SetChildrenSameLayer(obj, target);
         Assert.Equal(new[] { 5, 5, 0 }, new[] { obj.layer, shown.layer, hidden.layer });
     }
 
-    // ---- 21 3D model on a UI monitor ----
+    // ---- 3D model on a UI monitor ----
 
     [Fact]
     public void MonitorMountsFitsTurnsOnDragAndPlaysWithVoiceOnClick()
     {
-        TestScene.Reset();
-        string wav = Application.dataPath + "/Resources/Music/RoleAudio/hero_hi.wav";
-        Directory.CreateDirectory(Path.GetDirectoryName(wav));
-        using (BinaryWriter w = new BinaryWriter(File.Create(wav)))
-        {
-            // Half a second of 8 kHz 8 bit mono.
-            w.Write(Encoding.ASCII.GetBytes("RIFF")); w.Write(4036); w.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
-            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
-            w.Write(Encoding.ASCII.GetBytes("data")); w.Write(4000); w.Write(new byte[4000]);
-        }
+        Reset();
+        Wav("RoleAudio/hero_hi", 500);
         AudioManager.instance.Init(new Dictionary<int, string>(), new Dictionary<string, string[]> { { "Hero", new[] { "hero_hi" } } });
         Model3DMonitor m = Monitor("monitor", 100);
         PlayerLoop.RunFrame();
@@ -252,7 +229,7 @@ public class ScreenTests
     [Fact]
     public void MonitorMountsAModelGivenBeforeStartAndFitsItInALimitedRect()
     {
-        TestScene.Reset();
+        Reset();
         Model3DMonitor m = Monitor("monitor", 0);
         m.limitShowRect = true;
         m.model = Model();
@@ -272,7 +249,7 @@ public class ScreenTests
     [Fact]
     public void MonitorPlaysIdleOnlyAfterAnotherStateHasPlayedThrough()
     {
-        TestScene.Reset();
+        Reset();
         Model3DMonitor m = Monitor("monitor", 0), still = Monitor("still", 300);
         still.autoPlayIdleAfterOtherAnim = false;
         still.modelClick = go => go.GetComponent<Animator>().Play("run");
@@ -294,7 +271,7 @@ public class ScreenTests
     [Fact]
     public void MonitorToolIsRecycledReusedAndDisposedAfterFiveSeconds()
     {
-        TestScene.Reset();
+        Reset();
         Model3DMonitor a = Monitor("a", 0);
         PlayerLoop.RunFrame();
         a.model = Model();
@@ -314,7 +291,7 @@ public class ScreenTests
         Assert.True(tool == null);
     }
 
-    // ---- 22 3D model on a render texture ----
+    // ---- 3D model on a render texture ----
 
     static Camera RTCam(UITexture tex)
     {
@@ -332,11 +309,11 @@ public class ScreenTests
     [Fact]
     public void UIModel3DTestingShowsLuffyOnTheTextureTurnsOnDragAndPlaysOnClick()
     {
-        TestScene.Reset();
-        TestScene.Bundle(Application.streamingAssetsPath + "/Prefab/Model/Luffy.assetbundle", "Luffy.prefab", Hero.Replace("Hero", "Luffy"));
-        GameObject panel = Child(UICam.gameObject, "Panel", 0);
+        Reset();
+        Bundle(Application.streamingAssetsPath + "/Prefab/Model/Luffy.assetbundle", "Luffy.prefab", Hero.Replace("Hero", "Luffy"));
+        GameObject panel = Child(UICam.gameObject, "Panel");
         panel.AddComponent<UIPanel>();
-        UIModel3D u = Tex(Child(panel, "Sprite", 0), "Texture", 50);
+        UIModel3D u = Tex(Child(panel, "Sprite"), "Texture", 50);
         new GameObject("Testing").AddComponent<UIModel3DTesting>();
         PlayerLoop.RunFrames(6);
 
@@ -367,7 +344,7 @@ public class ScreenTests
     [Fact]
     public void RTCameraToolsTakeOwnSlotsFreeThemOnDisableAndDestroyReplacedModels()
     {
-        TestScene.Reset();
+        Reset();
         // The tool manager lives for the process and the shared reset leaves its freed slots.
         object mgr = typeof(UIModel3D).Assembly.GetType("RTCameraToolMgr").GetProperty("Instance", BindingFlags.Static | BindingFlags.Public).GetValue(null);
         object seqs = mgr.GetType().GetField("_rtCamSeqQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mgr);
@@ -404,16 +381,16 @@ public class ScreenTests
         NoException();
     }
 
-    // ---- 23 Scrolling list ----
+    // ---- Scrolling list ----
 
     // A list in a 400 x 300 clip with padding 5; item i is 40 + 10 * i tall, null at nullAt.
     static ListView List(List<int> log, int count, ListView.ScrollType type, int nullAt = -1)
     {
-        GameObject panelGo = Child(UICam.gameObject, "List", 0);
+        GameObject panelGo = Child(UICam.gameObject, "List");
         UIPanel panel = panelGo.AddComponent<UIPanel>();
         panelGo.AddComponent<UIScrollView>();
         panel.finalClipRegion = new Vector4(0, 0, 400, 300);
-        ListView lv = Child(panelGo, "Content", 0).AddComponent<ListView>();
+        ListView lv = Child(panelGo, "Content").AddComponent<ListView>();
         lv.SetDelegate(i =>
         {
             log.Add(i);
@@ -435,7 +412,7 @@ public class ScreenTests
     [Fact]
     public void ListViewLoadsNewestFirstStacksUpFromTheBottomAndUnloads()
     {
-        TestScene.Reset();
+        Reset();
         List<int> log = new List<int>();
         ListView lv = List(log, 3, ListView.ScrollType.BottomToTop);
 
@@ -458,7 +435,7 @@ public class ScreenTests
     [Fact]
     public void ListViewStacksDownFromTheTopDestroysWithoutUnloadAndStopsAtEmptyOrMissingItems()
     {
-        TestScene.Reset();
+        Reset();
         List<int> log = new List<int>();
         ListView lv = List(log, 3, ListView.ScrollType.TopToBottom);
         // The newest starts 4 below the clip top at 150; each older one hangs below the one before.

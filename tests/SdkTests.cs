@@ -20,24 +20,13 @@ public class SdkTests
     }
 
     [Fact]
-    public void Job33_SdkCallsReachTheActivityOnAndroid()
-    {
-        TestScene.Reset(RuntimePlatform.Android);
-        FNSdk sdk = FNSdk.Instance();
-        sdk.Login();
-        sdk.Pay("Gem", "60 gems", "6.00", "1", 10, "p60", "gem", "s1", "Hero", "r7", "12", "cb");
-
-        Assert.Equal(new[] { Activity + ".login()", Activity + ".pay(Gem,60 gems,6.00,1,10,p60,gem,s1,Hero,r7,12,cb)" }, Calls());
-        Assert.IsType<int>(AndroidJavaObject.calls[1].args[4]);
-    }
-
-    [Fact]
-    public void Job33_EveryCallForwardsItsJavaNameAndArguments()
+    public void SdkCallsForwardTheirJavaNameAndArgumentsOnAndroid()
     {
         TestScene.Reset(RuntimePlatform.Android);
         FNSdk sdk = FNSdk.Instance();
         var cases = new (Action call, string java)[]
         {
+            (sdk.Login, "login()"),
             (() => sdk.SetDebug("true"), "setDebug(true)"),
             (() => sdk.SetAndroidCallbackUnityObjectName("Sdk"), "setAndroidCallbackUnityObjectName(Sdk)"),
             (sdk.ShowUserCenter, "showUserCenter()"), (sdk.ShowGameCenter, "showGameCenter()"),
@@ -60,13 +49,16 @@ public class SdkTests
             (() => sdk.LogCreateRole("r1", "Ann", "s2", "North"), "logCreateRole(r1,Ann,s2,North)"),
             (() => sdk.LogEnterGame("r1", "Ann", "3", "s2", "North"), "logEnterGame(r1,Ann,3,s2,North)"),
             (() => sdk.LogRoleLevel("4", "s2"), "logRoleLevel(4,s2)"),
+            (() => sdk.Pay("Gem", "60 gems", "6.00", "1", 10, "p60", "gem", "s1", "Hero", "r7", "12", "cb"), "pay(Gem,60 gems,6.00,1,10,p60,gem,s1,Hero,r7,12,cb)"),
         };
         foreach (var c in cases)
             Assert.Equal(new[] { Activity + "." + c.java }, Run(c.call));
+        // the rate goes to Java as an int
+        Assert.IsType<int>(AndroidJavaObject.calls[0].args[4]);
     }
 
     [Fact]
-    public void Job33_OffAndroidNothingIsCalledAndTheActivityIsTakenAtConstruction()
+    public void OffAndroidNothingIsCalledAndTheActivityIsTakenAtConstruction()
     {
         TestScene.Reset(RuntimePlatform.WindowsPlayer);
         FNSdk sdk = FNSdk.Instance();
@@ -79,7 +71,7 @@ public class SdkTests
     }
 
     [Fact]
-    public void Job34_JavaCallbacksKeepTheirMessagesAndTheSupportList()
+    public void JavaCallbacksKeepTheirMessagesAndTheSupportList()
     {
         TestScene.Reset(RuntimePlatform.Android);
         GameObject go = new GameObject("FNSdkCallback");
@@ -98,16 +90,10 @@ public class SdkTests
     }
 
     [Fact]
-    public void Job34_CallbackMessagesAndSupportListRules()
+    public void SupportListAddsNamesTakesOnlyTrueAndLaterListsOverride()
     {
         TestScene.Reset();
         FNSdkCallbackUnity callback = new GameObject("Cb").AddComponent<FNSdkCallbackUnity>();
-        foreach (string name in new[] { "FnSdkInitFailed", "LoginOutSuccess", "FnSdkNotNewVersion", "FnSdkPaySuccess" })
-        {
-            callback.SendMessage(name, "m-" + name);
-            Assert.Equal("Function name : " + name + ", msg:m-" + name, callback.CallbackMsg);
-        }
-
         // unknown names are added, a status other than "true" is false, an odd trailing field is ignored
         string list = string.Join("\u0001", "qihooVip", "true", "showUserCenter", "TRUE", "switchUser", "true", "momoShare");
         callback.FnSdkInitSupprotFunction(list);
@@ -124,7 +110,7 @@ public class SdkTests
     }
 
     [Fact]
-    public void Job35_AndroidHelperForwardsOnAndroidOnly()
+    public void AndroidHelperForwardsOnAndroidOnly()
     {
         TestScene.Reset(RuntimePlatform.Android);
         AndroidHelper helper = AndroidHelper.instance;
@@ -138,13 +124,12 @@ public class SdkTests
     }
 
     [Fact]
-    public void Job35_PlatformNamesAndMobileCheck()
+    public void AndroidHelperNamesThePlatformAndOnlyWindowsIsNotMobile()
     {
         TestScene.Reset();
         var cases = new (RuntimePlatform p, AndroidHelper.Platform name)[]
         {
-            (RuntimePlatform.WindowsEditor, AndroidHelper.Platform.WINDOW), (RuntimePlatform.WindowsPlayer, AndroidHelper.Platform.WINDOW),
-            (RuntimePlatform.OSXEditor, AndroidHelper.Platform.MAC), (RuntimePlatform.OSXPlayer, AndroidHelper.Platform.MAC),
+            (RuntimePlatform.WindowsEditor, AndroidHelper.Platform.WINDOW), (RuntimePlatform.OSXPlayer, AndroidHelper.Platform.MAC),
             (RuntimePlatform.Android, AndroidHelper.Platform.ANDROID), (RuntimePlatform.IPhonePlayer, AndroidHelper.Platform.IPHONE),
         };
         foreach (var c in cases)

@@ -97,6 +97,34 @@ public static class TestScene
             stream.Write(bytes, 0, bytes.Length);
     }
 
+    /// <summary>A child of parent at local (x, y, z) on its layer with the given components; a BoxCollider is 100 x 100.</summary>
+    public static GameObject Child(GameObject parent, string name, float x = 0, float y = 0, float z = 0, params Type[] types)
+    {
+        GameObject go = NGUITools.AddChild(parent);
+        go.name = name;
+        go.transform.localPosition = new Vector3(x, y, z);
+        foreach (Type type in types) go.AddComponent(type);
+        BoxCollider box = go.GetComponent<BoxCollider>();
+        if (box != null) box.size = new Vector3(100, 100, 0);
+        return go;
+    }
+
+    /// <summary>Writes Resources/Music/name.wav, mono 8-bit PCM of 1000 bytes a second: its length is ms milliseconds.</summary>
+    public static void Wav(string name, int ms)
+    {
+        string path = Application.dataPath + "/Resources/Music/" + name + ".wav";
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        using var w = new BinaryWriter(File.Create(path));
+        w.Write("RIFF".ToCharArray()); w.Write(36 + ms); w.Write("WAVEfmt ".ToCharArray());
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(1000); w.Write(1000);
+        w.Write((short)1); w.Write((short)8); w.Write("data".ToCharArray()); w.Write(ms); w.Write(new byte[ms]);
+    }
+
+    public static bool Logged(string text) => Debug.logged.Exists(l => l.Contains(text));
+
+    /// <summary>Exceptions inside messages, coroutines and Invoke are logged, not thrown.</summary>
+    public static void NoException() => Assert.DoesNotContain(Debug.logged, l => l.Contains("Exception"));
+
     /// <summary>Writes a file under StreamingAssets and returns its path.</summary>
     public static string Streaming(string relative, string text)
     {

@@ -1,8 +1,10 @@
-// Jobs 24-32: formation drag and drop, chat links, faces and html text, animations, tweeners from a
-// template, animation-event effects, the sprite animation test screen, the camera and the debug panel.
+// Formation drag and drop, chat links, faces and html text, animations, tweeners from a template,
+// animation-event effects, the sprite animation test screen, the camera and the debug panel.
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 public class WidgetTests
 {
@@ -26,19 +28,8 @@ end end";
 
     static GameObject UI()
     {
-        TestScene.Reset();
+        Reset();
         return GameObject.Find("UI Root");
-    }
-
-    static GameObject Child(GameObject parent, string name, float x, float y, float z, params Type[] types)
-    {
-        GameObject go = NGUITools.AddChild(parent);
-        go.name = name;
-        go.transform.localPosition = new Vector3(x, y, z);
-        foreach (Type type in types) go.AddComponent(type);
-        BoxCollider box = go.GetComponent<BoxCollider>();
-        if (box != null) box.size = new Vector3(100, 100, 0);
-        return go;
     }
 
     // Screen point over a UI position (the UI camera maps one UI unit to one pixel at 1280x720).
@@ -57,11 +48,6 @@ end end";
         item.SendMessage("OnDragEnd");
     }
 
-    static void NoException()
-    {
-        Assert.DoesNotContain(Debug.logged, l => l.Contains("Exception"));
-    }
-
     // Embattle bar: slots "bottomN" (drop targets) each holding its head "headFrame" (the item
     // dragged), and sprite_downEmb; above them two fight-panel models. Lua records every call.
     static GameObject[] Formation()
@@ -77,7 +63,7 @@ FightingEmbattlePanel = { SetDownEmbSprite = R('fdown'), SwapOrder = R('fswap'),
         {
             GameObject slot = Child(root, "bottom" + i, i * 300 - 300, 0, 1, typeof(BoxCollider));
             items[i] = Child(slot, "headFrame", 0, 0, -1, typeof(UIPanel), typeof(BoxCollider), typeof(EmbattleNewDragDropItem));
-            Child(Child(items[i], "txt_headName", 0, 0, 0), "blackland", 0, 0, 0);
+            Child(Child(items[i], "txt_headName"), "blackland");
             EmbattleNewDragDropItem head = items[i].GetComponent<EmbattleNewDragDropItem>();
             head.dragName = "EmbattleNewDragDropItem";
             head.orderId = i + 1;
@@ -192,10 +178,10 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     public void AnimationsLoadOntoTheirObjectsAndQueuePlaysGroupsByDelay()
     {
         GameObject root = UI();
-        TestScene.Bundle(Application.streamingAssetsPath + "/Anim/shake.assetbundle", "shake.controller", "");
-        System.IO.Directory.CreateDirectory(Application.dataPath + "/Resources/Anim");
-        System.IO.File.WriteAllText(Application.dataPath + "/Resources/Anim/pop.controller", "");
-        GameObject a = Child(root, "a", 0, 0, 0);
+        Bundle(Application.streamingAssetsPath + "/Anim/shake.assetbundle", "shake.controller", "");
+        Directory.CreateDirectory(Application.dataPath + "/Resources/Anim");
+        File.WriteAllText(Application.dataPath + "/Resources/Anim/pop.controller", "");
+        GameObject a = Child(root, "a");
         Animator loaded = null;
         AnimUtil.LoadAnim(AnimInfo.CreateInstance(a, "Anim/shake.assetbundle", 0), anim => loaded = anim, false);
         PlayerLoop.RunUntil(() => loaded != null, 10);
@@ -203,7 +189,7 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
         Assert.Equal("shake", loaded.runtimeAnimatorController.name);
         Assert.Equal(0f, loaded.speed);
 
-        GameObject[] gos = { Child(root, "b", 0, 0, 0), Child(root, "c", 0, 0, 0), Child(root, "d", 0, 0, 0) };
+        GameObject[] gos = { Child(root, "b"), Child(root, "c"), Child(root, "d") };
         uint[] delays = { 0, 500, 500 };
         Lua("function pack(...) return {...} end");
         object[] infos = Array.ConvertAll(new[] { 0, 1, 2 }, i => (object)AnimInfo.CreateInstance(gos[i], "Anim/pop", delays[i]));
@@ -228,7 +214,7 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     public void TweenersCopiedFromATemplatePlayAndReset()
     {
         GameObject root = UI();
-        TestScene.Bundle(Application.streamingAssetsPath + "/Tween/pop.assetbundle", "pop.prefab",
+        Bundle(Application.streamingAssetsPath + "/Tween/pop.assetbundle", "pop.prefab",
             "pop | TweenScale from=0,0,0 to=2,2,2 duration=1 | TweenPosition from=0,0,0 to=0,90,0 duration=0.5 method=EaseIn");
         UITweenerController first = Child(root, "first", 0, 0, 0, typeof(UITweenerController)).GetComponent<UITweenerController>();
         int loaded = 0;
@@ -244,9 +230,9 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
         Assert.Equal(Vector3.zero, first.transform.localScale);
         Assert.Equal(Vector3.zero, first.transform.localPosition);
         first.PlayTweeners();
-        PlayerLoop.RunFrames(15);
-        Assert.Equal(1f, first.transform.localScale.x, 3);
-        Assert.Equal(90f, first.transform.localPosition.y, 3);
+        PlayerLoop.RunFrames(31);
+        Assert.Equal(new Vector3(2, 2, 2), first.transform.localScale);
+        Assert.Equal(new Vector3(0, 90, 0), first.transform.localPosition);
 
         UITweenerController second = Child(root, "second", 0, 0, 0, typeof(UITweenerController)).GetComponent<UITweenerController>();
         second.GetUITweenersFromRes("Tween/pop", () => loaded++);
@@ -259,12 +245,12 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     [Fact]
     public void AnimationEventsShowEffectsByKindAndFadedTrailsHide()
     {
-        GameObject hero = Child(UI(), "hero", 0, 0, 0);
+        GameObject hero = Child(UI(), "hero");
         GameObject fxA = Child(hero, "fxA", 0, 0, 0, typeof(ParticleSystem));
         Child(fxA, "spark", 0, 0, 0, typeof(ParticleSystem));
         GameObject fxB = Child(hero, "fxB", 0, 0, 0, typeof(ParticleSystem));
         fxB.tag = "AlwaysPlay";
-        GameObject trail = Child(Child(hero, "mount", 0, 0, 0), "trail", 0, 0, 0, typeof(TrailRenderer));
+        GameObject trail = Child(Child(hero, "mount"), "trail", 0, 0, 0, typeof(TrailRenderer));
         trail.GetComponent<TrailRenderer>().time = 1f;
         AnimationEffect effect = hero.AddComponent<AnimationEffect>();
         Assert.NotNull(hero.GetComponent<Animator>());
@@ -294,7 +280,11 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     public void SpriteAnimationScreenPlaysPausesReplaysAndRemoves()
     {
         GameObject root = UI();
-        for (int i = 0; i < 3; i++) TestScene.Bundle(Application.dataPath + "/Resources/UI_Anger_Btn_01/f" + i + ".png");
+        string frames = Application.dataPath + "/Resources/UI_Anger_Btn_01/";
+        Directory.CreateDirectory(frames);
+        // a PNG signature and the start of its header: 4 x 4 pixels
+        byte[] png = { 0x89, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 4, 0, 0, 0, 4 };
+        for (int i = 0; i < 3; i++) File.WriteAllBytes(frames + "f" + i + ".png", png);
         GameObject panel = Child(GameObject.Find("UI Root/Camera"), "Panel", 0, 0, 0, typeof(UIPanel));
         GameObject play = Child(panel, "PlayBtn", 0, 0, 0, typeof(UIButton)), replay = Child(panel, "ReplayBtn", 0, 0, 0, typeof(UIButton));
         GameObject test = Child(panel, "TestBtn", 0, 0, 0, typeof(UIButton));
@@ -331,7 +321,7 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     [Fact]
     public void CameraTweensToAShotAndResetsWhileBillboardsFaceIt()
     {
-        TestScene.Reset();
+        Reset();
         Transform cam = Camera.main.transform;
         cam.position = new Vector3(0, 5, -10);
         GameObject shot = new GameObject("shot");
@@ -340,11 +330,12 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
         GameObject board = new GameObject("hpBar", typeof(BillBoard));
         board.transform.position = new Vector3(0, 5, 10);
 
-        CameraManager.instance.TweenToTransform(shot.transform, 1);
-        PlayerLoop.RunFrames(15);
+        // halfway through the two seconds asked for, both the move and the turn are half done
+        CameraManager.instance.TweenToTransform(shot.transform, 2);
+        PlayerLoop.RunFrames(30);
         Assert.Equal(1.5f, cam.position.x, 3);
         Assert.Equal(45f, cam.eulerAngles.y, 3);
-        PlayerLoop.RunFrames(16);
+        PlayerLoop.RunFrames(31);
         Assert.Equal(0f, Vector3.Distance(shot.transform.position, cam.position), 4);
         Assert.Equal(90f, cam.eulerAngles.y, 3);
         Assert.Equal(0f, Vector3.Distance((board.transform.position - cam.position).normalized, board.transform.forward), 4);
@@ -358,7 +349,7 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
     [Fact]
     public void DebugPanelTogglesOnItsButtonAndShowsTheFigures()
     {
-        TestScene.Reset();
+        Reset();
         new GameObject("debug", typeof(GameDebugPanel));
         Texture2D big = new Texture2D(64, 64);
         Vector2 button = new Vector2(1090 * 1280 / 1140f, 498 * 720 / 768f);
