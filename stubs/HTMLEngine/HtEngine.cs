@@ -11,7 +11,7 @@ using HTMLEngine.Representation;
 
 namespace HTMLEngine
 {
-	public enum HtLogLevel { Debug, Info, Warning, Error }
+	public enum HtLogLevel { Warning }
 
 	public abstract class HtLogger
 	{
@@ -21,12 +21,10 @@ namespace HTMLEngine
 	// A font at one size, measured by the device that made it.
 	public abstract class HtFont
 	{
-		public readonly string Face;
 		public readonly int Size;
 
 		protected HtFont(string face, int size)
 		{
-			Face = face;
 			Size = size;
 		}
 
@@ -102,7 +100,7 @@ namespace HTMLEngine
 				string name = Regex.Match(tag, @"^/?\w*").Value.ToLowerInvariant();
 				i = end;
 				if (name == "br")
-					runs.Add(new HtRun { Text = string.Empty, Break = true, Color = color, Face = DefaultFontFace, Size = DefaultFontSize });
+					runs.Add(new HtRun { Text = string.Empty, Break = true, Color = color, Size = DefaultFontSize });
 				else if (name == "font")
 				{
 					colors.Push(color);
@@ -122,7 +120,7 @@ namespace HTMLEngine
 		static void AddText(List<HtRun> runs, StringBuilder text, HtColor color, string href)
 		{
 			if (text.Length == 0) return;
-			runs.Add(new HtRun { Text = System.Net.WebUtility.HtmlDecode(text.ToString()), Color = color, Href = href, Face = DefaultFontFace, Size = DefaultFontSize });
+			runs.Add(new HtRun { Text = System.Net.WebUtility.HtmlDecode(text.ToString()), Color = color, Href = href, Size = DefaultFontSize });
 			text.Length = 0;
 		}
 
@@ -147,7 +145,7 @@ namespace HTMLEngine
 			lines.Add(line);
 			foreach (HtRun run in runs)
 			{
-				HtFont font = Device.LoadFont(run.Face, run.Size);
+				HtFont font = Device.LoadFont(DefaultFontFace, run.Size);
 				line.Height = Math.Max(line.Height, font.LineHeight);
 				if (run.Break)
 				{
@@ -188,7 +186,7 @@ namespace HTMLEngine
 		{
 			if (end <= start) return;
 			string text = run.Text.Substring(start, end - start);
-			HtRun piece = new HtRun { Text = text, Color = run.Color, Href = run.Href, Face = run.Face, Size = run.Size,
+			HtRun piece = new HtRun { Text = text, Color = run.Color, Href = run.Href, Size = run.Size,
 				Font = font, X = line.Width, Width = font.Measure(text) };
 			line.Runs.Add(piece);
 			line.Width += piece.Width;

@@ -11,7 +11,6 @@ namespace HTMLEngine.Representation
 		public string Text;
 		public HtColor Color;
 		public string Href;
-		public string Face;
 		public int Size;
 		public bool Break;
 		public HtFont Font;

@@ -1,4 +1,4 @@
-// Replaces the HTMLEngine library's Unity logger: engine messages go to the Unity console.
+// Replaces the HTMLEngine library's Unity logger: the engine's messages (warnings) go to the Unity console.
 using UnityEngine;
 
 namespace HTMLEngine.Unity3D
@@ -7,9 +7,7 @@ namespace HTMLEngine.Unity3D
 	{
 		public override void Log(HtLogLevel level, string message)
 		{
-			if (level == HtLogLevel.Error) Debug.LogError(message);
-			else if (level == HtLogLevel.Warning) Debug.LogWarning(message);
-			else Debug.Log(message);
+			Debug.LogWarning(message);
 		}
 	}
 }

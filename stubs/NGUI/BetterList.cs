@@ -10,7 +10,6 @@ public class BetterList<T>
 	public T this[int i]
 	{
 		get { return mItems[i]; }
-		set { mItems[i] = value; }
 	}
 
 	public void Add(T item) { mItems.Add(item); }

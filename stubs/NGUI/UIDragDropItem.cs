@@ -3,9 +3,8 @@
 // - OnDragStart: the drag begins and OnDragDropStart runs.
 // - OnDrag: the item moves by the screen delta in its parent's space (one pixel is
 //   activeHeight / Screen.height UI units when a UIRoot is above it, else one unit).
-// - OnDragEnd: the surface is the nearest collider under Input.mousePosition, seen through the
-//   camera above the item (else Camera.main), that is not the item or inside it; null when none.
-//   OnDragDropRelease(surface) then runs.
+// - OnDragEnd: OnDragDropRelease runs with a null surface (the subclasses here find their drop
+//   target themselves).
 using UnityEngine;
 
 public class UIDragDropItem : MonoBehaviour
@@ -20,7 +19,6 @@ public class UIDragDropItem : MonoBehaviour
 
 	void OnDragStart()
 	{
-		if (mTrans == null) mTrans = transform;
 		mDragging = true;
 		OnDragDropStart();
 	}
@@ -37,7 +35,7 @@ public class UIDragDropItem : MonoBehaviour
 	{
 		if (!mDragging) return;
 		mDragging = false;
-		OnDragDropRelease(FindSurface());
+		OnDragDropRelease(null);
 	}
 
 	protected virtual void OnDragDropStart()
@@ -46,30 +44,6 @@ public class UIDragDropItem : MonoBehaviour
 
 	protected virtual void OnDragDropRelease(GameObject surface)
 	{
-	}
-
-	GameObject FindSurface()
-	{
-		Camera cam = FindInParents<Camera>(mTrans);
-		if (cam == null) cam = Camera.main;
-		if (cam == null) return null;
-		GameObject best = null;
-		float dist = float.MaxValue;
-		foreach (RaycastHit hit in Physics.RaycastAll(cam.ScreenPointToRay(Input.mousePosition)))
-		{
-			GameObject go = hit.collider.gameObject;
-			if (hit.distance >= dist || IsInside(go.transform)) continue;
-			best = go;
-			dist = hit.distance;
-		}
-		return best;
-	}
-
-	bool IsInside(Transform t)
-	{
-		for (; t != null; t = t.parent)
-			if (t == mTrans) return true;
-		return false;
 	}
 
 	static T FindInParents<T>(Transform t) where T : Component

@@ -8,7 +8,6 @@
 //   next cell would pass the right edge (width <= 0: no wrapping). Lines go down by fontSize.
 // - The world position is brought into the label's local space; the cell under it gives the
 //   character, and the url around that character is the answer (null when none).
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UILabel : UIWidget
@@ -17,14 +16,9 @@ public class UILabel : UIWidget
 	public int fontSize = 16;
 	public Font trueTypeFont;
 
-	// Characters requested through ExtendFont: the dynamic font's glyph cache, shared by all labels.
-	// Nothing is drawn, so nothing reads it back.
-	static HashSet<char> mExtendedChars = new HashSet<char>();
-
+	// Would add the characters to the dynamic font's glyph cache; nothing is drawn, so there is none.
 	public void ExtendFont(string content)
 	{
-		if (content == null) return;
-		foreach (char c in content) mExtendedChars.Add(c);
 	}
 
 	public string GetUrlAtPosition(Vector3 worldPos)

@@ -1,13 +1,13 @@
 // Replaces NGUI's UITweener with TweenScale and TweenPosition: an enabled tweener moves its factor
 // from 0 to 1 over `duration` seconds (after `delay`), each frame in Update, and applies
 // from + (to - from) * value, where value = animationCurve(ease(factor)).
-// Styles: Once stops at the end and disables itself, Loop wraps around, PingPong turns back.
+// Style Once, the only one: the tweener stops at the end and disables itself.
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseIn }
+	public enum Style { Once }
 
 	public Method method = Method.Linear;
 	public Style style = Style.Once;
@@ -20,13 +20,11 @@ public abstract class UITweener : MonoBehaviour
 	public int tweenGroup;
 
 	float mFactor;
-	float mDirection = 1f;
 	bool mStarted;
 	float mDelayLeft;
 
 	public void PlayForward()
 	{
-		mDirection = 1f;
 		enabled = true;
 	}
 
@@ -34,7 +32,7 @@ public abstract class UITweener : MonoBehaviour
 	public void ResetToBeginning()
 	{
 		mStarted = false;
-		mFactor = mDirection < 0f ? 1f : 0f;
+		mFactor = 0f;
 		Sample(mFactor);
 	}
 
@@ -49,35 +47,14 @@ public abstract class UITweener : MonoBehaviour
 			dt = -mDelayLeft;
 			mDelayLeft = 0f;
 		}
-		mFactor += (duration > 0f ? dt / duration : 1f) * mDirection;
-		bool finished = false;
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
-		{
-			if (mFactor > 1f) { mFactor = 2f - mFactor; mDirection = -1f; }
-			else if (mFactor < 0f) { mFactor = -mFactor; mDirection = 1f; }
-			mFactor = Mathf.Clamp01(mFactor);
-		}
-		else
-		{
-			mFactor = Mathf.Clamp01(mFactor);
-			finished = mDirection > 0f ? mFactor >= 1f : mFactor <= 0f;
-		}
+		mFactor = Mathf.Clamp01(mFactor + (duration > 0f ? dt / duration : 1f));
 		Sample(mFactor);
-		if (finished) enabled = false;
+		if (mFactor >= 1f) enabled = false;
 	}
 
 	void Sample(float factor)
 	{
-		float p = steeperCurves ? 4f : 2f;
-		float v = factor;
-		if (method == Method.EaseIn) v = Mathf.Pow(factor, p);
-		else if (method == Method.EaseOut) v = 1f - Mathf.Pow(1f - factor, p);
-		else if (method == Method.EaseInOut)
-			v = factor < 0.5f ? 0.5f * Mathf.Pow(2f * factor, p) : 1f - 0.5f * Mathf.Pow(2f - 2f * factor, p);
+		float v = method == Method.EaseIn ? Mathf.Pow(factor, steeperCurves ? 4f : 2f) : factor;
 		if (animationCurve != null) v = animationCurve.Evaluate(v);
 		OnUpdate(v);
 	}

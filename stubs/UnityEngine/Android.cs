@@ -20,9 +20,6 @@ public class AndroidJavaObject : IDisposable
 
     void Record(string method, object[] args) => calls.Add(new AndroidJavaCall { className = className, method = method, args = args ?? new object[0] });
     public void Call(string methodName, params object[] args) => Record(methodName, args);
-    public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
-    public void CallStatic(string methodName, params object[] args) => Record(methodName, args);
-    public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
     // an object field gives an object named after class and field
     public T GetStatic<T>(string fieldName) => typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default(T);
     public void Dispose() { }

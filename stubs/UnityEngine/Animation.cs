@@ -28,11 +28,11 @@ public class Animator : Behaviour
         foreach (char c in name) { h ^= c; h *= 16777619; }
         return (int)h;
     }
-    public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-    public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+    public void Play(string stateName) => Play(StringToHash(stateName), -1, 0f);
+    public void Play(int stateNameHash, int layer, float normalizedTime)
     {
         m_state = stateNameHash;
-        m_time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+        m_time = normalizedTime;
     }
     public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_hash = m_state, m_time = m_time };
     internal void Tick(float dt) => m_time += dt * speed;
@@ -40,28 +40,16 @@ public class Animator : Behaviour
 
 public sealed class AnimationEvent
 {
-    public string stringParameter = "", functionName = "";
-    public float floatParameter;
+    public string stringParameter = "";
     public int intParameter;
-    public Object objectReferenceParameter;
 }
 
+// a looping system: playing from Play on (its children too)
 public class ParticleSystem : Component
 {
-    bool m_playing, m_paused;
-    double m_start;
-    public bool loop = true;
-    public float duration = 5f, startDelay;
-    public bool isPlaying => m_playing && !m_paused && (loop || Time.s_time - m_start < startDelay + duration);
-    public bool isPaused => m_paused;
-
-    ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-    public void Play(bool withChildren = true)
-    {
-        foreach (ParticleSystem p in Systems(withChildren)) { if (!p.m_paused) p.m_start = Time.s_time; p.m_playing = true; p.m_paused = false; }
-    }
-    public void Stop(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p.m_playing = p.m_paused = false; }
-    public void Pause(bool withChildren = true) { foreach (ParticleSystem p in Systems(withChildren)) p.m_paused = p.m_playing; }
+    bool m_playing;
+    public bool isPlaying => m_playing;
+    public void Play() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_playing = true; }
 }
 
 public sealed class AudioClip : Object
@@ -89,17 +77,15 @@ public sealed class AudioClip : Object
 public class AudioSource : Behaviour
 {
     bool m_playing, m_paused, m_oneShot;
-    double m_start, m_pausedAt;
+    double m_start;
     float m_len;
     public AudioClip clip;
-    public float volume = 1f, pitch = 1f;
-    public bool loop, mute, playOnAwake = true;
+    public float volume = 1f;
+    public bool loop;
     public AudioClip lastOneShot;
-    public float lastOneShotVolume;
 
     // playing until Stop/Pause, or until the clip's length in game time has passed when not looping
     public bool isPlaying => m_playing && !m_paused && (loop && !m_oneShot || Time.s_time - m_start < m_len);
-    public float time => m_playing ? (float)((m_paused ? m_pausedAt : Time.s_time) - m_start) : 0f;
     void Begin(AudioClip c, bool oneShot)
     {
         m_playing = true; m_paused = false; m_oneShot = oneShot;
@@ -108,10 +94,9 @@ public class AudioSource : Behaviour
     public void Play() { if (clip != null) Begin(clip, false); else m_playing = false; }
     public void PlayOneShot(AudioClip c, float volumeScale = 1f)
     {
-        lastOneShot = c; lastOneShotVolume = volumeScale;
+        lastOneShot = c;
         if (c != null) Begin(c, true);
     }
     public void Stop() => m_playing = m_paused = false;
-    public void Pause() { if (m_playing && !m_paused) { m_paused = true; m_pausedAt = Time.s_time; } }
-    public void UnPause() { if (m_paused) { m_paused = false; m_start += Time.s_time - m_pausedAt; } }
+    public void Pause() { if (m_playing) m_paused = true; }
 }

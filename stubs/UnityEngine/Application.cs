@@ -8,20 +8,18 @@ namespace UnityEngine;
 
 public enum RuntimePlatform
 {
-    OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-    WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13
+    OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11
 }
 
 public static class Time
 {
     static readonly Stopwatch s_clock = Stopwatch.StartNew();
-    internal static double s_time, s_unscaled;
+    internal static double s_time;
     static float s_delta = 1f / 30f;
     public static float frameStep = 1f / 30f;
     public static float timeScale = 1f;
     public static int frameCount { get; private set; }
     public static float time => (float)s_time;
-    public static float unscaledTime => (float)s_unscaled;
     public static float deltaTime => s_delta;
     public static float unscaledDeltaTime => frameStep;
     public static float realtimeSinceStartup => (float)s_clock.Elapsed.TotalSeconds;
@@ -31,9 +29,8 @@ public static class Time
         frameCount++;
         s_delta = frameStep * timeScale;
         s_time += s_delta;
-        s_unscaled += frameStep;
     }
-    internal static void ResetClock() { frameCount = 0; s_time = s_unscaled = 0; timeScale = 1f; s_delta = frameStep; }
+    internal static void ResetClock() { frameCount = 0; s_time = 0; timeScale = 1f; s_delta = frameStep; }
 }
 
 public static class Application
@@ -43,7 +40,7 @@ public static class Application
     public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "PersistentData").Replace('\\', '/');
     public static string streamingAssetsPath => dataPath + "/StreamingAssets";
     public static bool isEditor { get; set; }
-    public static bool isPlaying { get; set; } = true;
+    public static bool isPlaying { get; } = true;
     public static int targetFrameRate { get; set; } = -1;
 }
 
@@ -64,11 +61,8 @@ public static class Debug
     public static List<string> logged = new List<string>();
     static void Write(string line) { logged.Add(line); Console.WriteLine(line); }
     public static void Log(object message) => Write(message == null ? "Null" : message.ToString());
-    public static void Log(object message, Object context) => Log(message);
     public static void LogWarning(object message) => Write("Warning: " + message);
-    public static void LogWarning(object message, Object context) => LogWarning(message);
     public static void LogError(object message) => Write("Error: " + message);
-    public static void LogError(object message, Object context) => LogError(message);
     public static void LogException(Exception exception) => Write("Exception: " + exception);
 }
 
@@ -85,15 +79,9 @@ public static class Profiler
 
 public static class PlayerPrefs
 {
-    static readonly Dictionary<string, object> s_values = new Dictionary<string, object>();
+    static readonly Dictionary<string, int> s_values = new Dictionary<string, int>();
     public static void SetInt(string key, int value) => s_values[key] = value;
-    public static void SetFloat(string key, float value) => s_values[key] = value;
-    public static void SetString(string key, string value) => s_values[key] = value;
-    public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0f) => s_values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-    public static string GetString(string key, string defaultValue = "") => s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+    public static int GetInt(string key, int defaultValue = 0) => s_values.TryGetValue(key, out int v) ? v : defaultValue;
     public static bool HasKey(string key) => s_values.ContainsKey(key);
-    public static void DeleteKey(string key) => s_values.Remove(key);
     public static void DeleteAll() => s_values.Clear();
-    public static void Save() { }
 }

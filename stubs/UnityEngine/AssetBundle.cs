@@ -15,8 +15,6 @@ public sealed class AssetBundle : Object
     Object m_main;
 
     public Object mainAsset => m_main;
-    public static AssetBundle CreateFromMemoryImmediate(byte[] binary) => FromZip(binary, "");
-    public static AssetBundle CreateFromFile(string path) => File.Exists(path) ? FromZip(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path)) : null;
 
     internal static bool IsZip(byte[] b) => b != null && b.Length >= 4 && b[0] == 'P' && b[1] == 'K' && b[2] == 3 && b[3] == 4;
 
@@ -55,19 +53,14 @@ public sealed class AssetBundle : Object
         return null;
     }
 
-    public Object Load(string name) => Load(name, typeof(Object));
     public Object Load(string name, Type type) => Find(name, type) ?? Find(Path.GetFileNameWithoutExtension(name), type);
-    public Object[] LoadAll() => m_assets.ToArray();
     public Object[] LoadAll(Type type) => m_assets.FindAll(type.IsInstanceOfType).ToArray();
-    public bool Contains(string name) => Load(name) != null;
     public void Unload(bool unloadAllLoadedObjects)
     {
         m_destroyed = true;
         if (unloadAllLoadedObjects) foreach (Object o in m_assets) Engine.DestroyNow(o);
     }
 }
-
-public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
 public static class Resources
 {
@@ -102,28 +95,20 @@ public static class Resources
             foreach (Object o in FileAssets(f)) if (systemTypeInstance.IsInstanceOfType(o)) return o;
         return null;
     }
-    public static ResourceRequest LoadAsync(string path, Type type = null) { return new ResourceRequest { asset = Load(path, type ?? typeof(Object)) }; }
 
-    public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-    public static T[] LoadAll<T>(string path) where T : Object { return Engine.ToArray<T>(LoadAllList(path, typeof(T))); }
-    public static Object[] LoadAll(string path, Type systemTypeInstance) => LoadAllList(path, systemTypeInstance).ToArray();
-    static List<Object> LoadAllList(string path, Type type)
+    public static T[] LoadAll<T>(string path) where T : Object
     {
-        var l = new List<Object>();
+        var l = new List<T>();
         string dir = (Root + "/" + path).TrimEnd('/');
         IEnumerable<string> files = Directory.Exists(dir) ? Directory.GetFiles(dir, "*", SearchOption.AllDirectories) : Files(path);
         var sorted = new List<string>(files);
         sorted.Sort(StringComparer.Ordinal);
         foreach (string f in sorted)
             if (AssetLoader.Usable(f))
-                foreach (Object o in FileAssets(f.Replace('\\', '/'))) if (type.IsInstanceOfType(o)) l.Add(o);
-        return l;
+                foreach (Object o in FileAssets(f.Replace('\\', '/'))) if (o is T t) l.Add(t);
+        return l.ToArray();
     }
 
-    public static void UnloadAsset(Object assetToUnload)
-    {
-        foreach (var kv in s_cache) if (kv.Value.Contains(assetToUnload)) { s_cache.Remove(kv.Key); break; }
-    }
     public static AsyncOperation UnloadUnusedAssets() { GC.Collect(); return new AsyncOperation(); }
 
     // live scene objects and loaded assets of the type, as an array of that type
@@ -134,7 +119,6 @@ public static class Resources
         for (int i = 0; i < l.Count; i++) a.SetValue(l[i], i);
         return (Object[])a;
     }
-    public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
 }
 
 // Turns one file into its assets by extension; resolve finds other assets by name for references.
@@ -156,7 +140,7 @@ internal static class AssetLoader
                 var tex = new Texture2D(0, 0) { name = name };
                 tex.LoadImage(bytes);
                 l.Add(tex);
-                l.Add(Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f)));
+                l.Add(new Sprite { texture = tex, name = name });
                 break;
             case ".wav": l.Add(AudioClip.FromWav(name, bytes)); break;
             case ".ttf": case ".otf": case ".fontsettings": l.Add(new Font(name)); break;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Color = 2, Depth = 3, Nothing = 4 }
+public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3 }
 
 public class Camera : Behaviour
 {
@@ -13,7 +13,7 @@ public class Camera : Behaviour
     public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
     public Color backgroundColor = new Color(0.192f, 0.302f, 0.475f, 0f);
     public bool orthographic;
-    public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f, fieldOfView = 60f;
+    public float orthographicSize = 5f, nearClipPlane = 0.3f, farClipPlane = 1000f;
     public Rect rect = new Rect(0, 0, 1, 1);
     public RenderTexture targetTexture;
     float m_aspect = -1f;
@@ -33,13 +33,7 @@ public class Camera : Behaviour
     }
     float TargetWidth => targetTexture != null ? targetTexture.width : Screen.width;
     float TargetHeight => targetTexture != null ? targetTexture.height : Screen.height;
-    public Rect pixelRect
-    {
-        get => new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight);
-        set => rect = new Rect(value.x / TargetWidth, value.y / TargetHeight, value.width / TargetWidth, value.height / TargetHeight);
-    }
-    public float pixelWidth => pixelRect.width;
-    public float pixelHeight => pixelRect.height;
+    public Rect pixelRect => new Rect(rect.x * TargetWidth, rect.y * TargetHeight, rect.width * TargetWidth, rect.height * TargetHeight);
     public float aspect
     {
         get { if (m_aspect > 0f) return m_aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
@@ -74,37 +68,21 @@ public class Camera : Behaviour
 
 public class Collider : Component
 {
-    bool m_enabled = true;
-    public bool enabled { get => m_enabled; set => m_enabled = value; }
     public bool isTrigger;
-    public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-    internal virtual bool Hit(Ray ray, float maxDistance, out RaycastHit hit) { hit = default(RaycastHit); return false; }
+    internal virtual bool Hit(Ray ray, out RaycastHit hit) { hit = default(RaycastHit); return false; }
 }
 
 public class BoxCollider : Collider
 {
     public Vector3 center, size = Vector3.one;
-    public override Bounds bounds
-    {
-        get
-        {
-            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
-            Vector3 e = size * 0.5f;
-            for (int i = 0; i < 8; i++)
-                b.Encapsulate(transform.TransformPoint(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
-            return b;
-        }
-    }
-
     // slab test in the box's local space (scale included); flat boxes are hit too
-    internal override bool Hit(Ray ray, float maxDistance, out RaycastHit hit)
+    internal override bool Hit(Ray ray, out RaycastHit hit)
     {
         hit = default(RaycastHit);
         Matrix4x4 w2l = transform.worldToLocalMatrix;
         Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
         Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
         float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-        int axis = -1;
         for (int i = 0; i < 3; i++)
         {
             if (Mathf.Abs(d[i]) < 1e-9f)
@@ -114,45 +92,37 @@ public class BoxCollider : Collider
             }
             float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
             if (t1 > t2) { float x = t1; t1 = t2; t2 = x; }
-            if (t1 > tmin) { tmin = t1; axis = i; }
+            if (t1 > tmin) tmin = t1;
             if (t2 < tmax) tmax = t2;
             if (tmin > tmax) return false;
         }
         if (tmax < 0f) return false;
         float t = Math.Max(tmin, 0f);
         Vector3 world = transform.TransformPoint(o + d * t);
-        float dist = Vector3.Distance(ray.origin, world);
-        if (dist > maxDistance) return false;
-        Vector3 n = Vector3.zero;
-        if (axis >= 0) n[axis] = d[axis] > 0f ? -1f : 1f;
-        hit.point = world; hit.distance = dist; hit.collider = this;
-        hit.normal = transform.TransformDirection(n).normalized;
+        hit.distance = Vector3.Distance(ray.origin, world); hit.collider = this;
         return true;
     }
 }
 
 public static class Physics
 {
-    public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = -5, AllLayers = -1;
-
-    // enabled colliders on active objects, nearest first
-    public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+    // colliders on active objects outside layer 2 ("Ignore Raycast"), nearest first
+    public static RaycastHit[] RaycastAll(Ray ray)
     {
         var hits = new List<RaycastHit>();
         foreach (GameObject g in Engine.s_scene)
         {
-            if (g.m_destroyed || (layerMask & (1 << g.layer)) == 0 || !g.activeInHierarchy) continue;
+            if (g.m_destroyed || g.layer == 2 || !g.activeInHierarchy) continue;
             foreach (Component c in g.m_comps)
-                if (c is Collider col && !col.m_destroyed && col.enabled && col.Hit(ray, distance, out RaycastHit h)) hits.Add(h);
+                if (c is Collider col && !col.m_destroyed && col.Hit(ray, out RaycastHit h)) hits.Add(h);
         }
         hits.Sort((a, b) => a.distance.CompareTo(b.distance));
         return hits.ToArray();
     }
-    public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+    public static bool Raycast(Ray ray, out RaycastHit hitInfo)
     {
-        RaycastHit[] all = RaycastAll(ray, distance, layerMask);
+        RaycastHit[] all = RaycastAll(ray);
         hitInfo = all.Length > 0 ? all[0] : default(RaycastHit);
         return all.Length > 0;
     }
-    public static bool Raycast(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) => RaycastAll(ray, distance, layerMask).Length > 0;
 }

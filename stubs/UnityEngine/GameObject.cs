@@ -9,7 +9,7 @@ public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 public sealed class GameObject : Object
 {
     internal List<Component> m_comps = new List<Component>();
-    internal bool m_active = true, m_inScene, m_dontDestroy;
+    internal bool m_active = true, m_inScene;
     string m_tag = "Untagged";
     public int layer;
 
@@ -27,7 +27,6 @@ public sealed class GameObject : Object
     }
 
     public Transform transform => (Transform)m_comps[0];
-    public GameObject gameObject => this;
     public string tag { get => m_tag; set => m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
     public bool CompareTag(string tag) => m_tag == tag;
     public bool activeSelf => m_active;
@@ -45,9 +44,6 @@ public sealed class GameObject : Object
 
     public Camera camera => GetComponent<Camera>();
     public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-    public Renderer renderer => GetComponent<Renderer>();
-    public Collider collider => GetComponent<Collider>();
-    public AudioSource audio => GetComponent<AudioSource>();
 
     // ---- components ----
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -63,8 +59,7 @@ public sealed class GameObject : Object
     {
         if (type == typeof(Transform)) return transform;
         foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-            foreach (Type r in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                if (r != null && GetComponent(r) == null) AddComponent(r);
+            if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
         var c = (Component)Activator.CreateInstance(type, true);
         c.m_go = this;
         m_comps.Add(c);
@@ -83,7 +78,6 @@ public sealed class GameObject : Object
         return null;
     }
     public T[] GetComponents<T>() => Engine.ToArray<T>(Collect(typeof(T), false, false));
-    public Component[] GetComponents(Type type) => Collect(type, false, false).ToArray();
     public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
     public Component GetComponentInChildren(Type type, bool includeInactive = false)
     {
@@ -91,13 +85,6 @@ public sealed class GameObject : Object
         return l.Count > 0 ? l[0] : null;
     }
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Engine.ToArray<T>(Collect(typeof(T), true, includeInactive));
-    public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Collect(type, true, includeInactive).ToArray();
-    public T GetComponentInParent<T>()
-    {
-        for (Transform t = transform; t != null; t = t.m_parent)
-            if (t.m_go.activeInHierarchy && t.m_go.GetComponent(typeof(T)) is Component c) return (T)(object)c;
-        return default(T);
-    }
 
     internal List<Component> Collect(Type type, bool children, bool includeInactive)
     {
@@ -113,7 +100,6 @@ public sealed class GameObject : Object
     }
 
     // ---- messages ----
-    public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
     public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
     {
         if (!Engine.Message(this, methodName, value) && options == SendMessageOptions.RequireReceiver)

@@ -6,58 +6,37 @@ namespace UnityEngine;
 public static class Mathf
 {
     public const float PI = (float)Math.PI;
-    public const float Infinity = float.PositiveInfinity;
-    public const float NegativeInfinity = float.NegativeInfinity;
     public const float Deg2Rad = PI / 180f;
     public const float Rad2Deg = 180f / PI;
-    public static readonly float Epsilon = float.Epsilon;
 
     public static float Sin(float f) => (float)Math.Sin(f);
     public static float Cos(float f) => (float)Math.Cos(f);
-    public static float Tan(float f) => (float)Math.Tan(f);
     public static float Asin(float f) => (float)Math.Asin(f);
     public static float Acos(float f) => (float)Math.Acos(f);
-    public static float Atan(float f) => (float)Math.Atan(f);
     public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int v) => Math.Abs(v);
     public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     public static float Ceil(float f) => (float)Math.Ceiling(f);
-    public static float Floor(float f) => (float)Math.Floor(f);
-    public static float Round(float f) => (float)Math.Round(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0f, 1f);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpAngle(float a, float b, float t) => a + DeltaAngle(a, b) * Clamp01(t);
-    public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
-    public static bool Approximately(float a, float b) => Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-    public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0f, length);
-    public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-    public static float DeltaAngle(float cur, float target) { float d = Repeat(target - cur, 360f); return d > 180f ? d - 360f : d; }
 }
 
 public static class Random
 {
     static System.Random rnd = new System.Random();
-    public static float value => (float)rnd.NextDouble();
-    public static float Range(float min, float max) => min + (float)rnd.NextDouble() * (max - min);
     public static int Range(int min, int max) => max <= min ? min : rnd.Next(min, max);
 }
 
 public struct Keyframe
 {
     public float time, value, inTangent, outTangent;
-    public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
     public Keyframe(float time, float value, float inTangent, float outTangent)
     { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 }
@@ -67,6 +46,7 @@ public class AnimationCurve
 {
     public Keyframe[] keys;
     public AnimationCurve(params Keyframe[] keys) => this.keys = keys ?? new Keyframe[0];
+    // Instantiate copies a curve field through this one
     public AnimationCurve() : this(new Keyframe[0]) { }
     public float Evaluate(float t)
     {
@@ -86,5 +66,4 @@ public class AnimationCurve
         float tan = (v1 - v0) / (t1 - t0);
         return new AnimationCurve(new Keyframe(t0, v0, 0f, tan), new Keyframe(t1, v1, tan, 0f));
     }
-    public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0, 0f, 0f), new Keyframe(t1, v1, 0f, 0f));
 }

@@ -24,7 +24,6 @@ public class Object
     }
 
     public virtual string name { get => m_name; set => m_name = value; }
-    public int GetInstanceID() => m_id;
     public override int GetHashCode() => m_id;
     public override bool Equals(object o) => o is Object obj ? this == obj : (o == null && m_destroyed);
     public override string ToString() => name + " (" + GetType().FullName + ")";
@@ -40,13 +39,12 @@ public class Object
     public static implicit operator bool(Object o) => !IsNull(o);
 
     // ---- Instantiate ----
-    public static Object Instantiate(Object original) => Clone(original, false, Vector3.zero, Quaternion.identity);
-    public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, true, position, rotation);
-    public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
+    public static Object Instantiate(Object original) => Clone(original);
+    public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
 
     internal virtual Object CopyAsset() { var c = (Object)MemberwiseClone(); c.Register(); return c; }
 
-    static Object Clone(Object original, bool pose, Vector3 pos, Quaternion rot)
+    static Object Clone(Object original)
     {
         if (IsNull(original)) throw new ArgumentException("The thing you want to instantiate is null.");
         GameObject src = original as GameObject ?? (original as Component)?.m_go;
@@ -66,7 +64,6 @@ public class Object
                 ((Component)kv.Value).OnCloned();
             }
         root.name = src.name + "(Clone)";
-        if (pose) { root.transform.localPosition = pos; root.transform.localRotation = rot; }
         Engine.AddToScene(root);
         Engine.Activate(root);
         return original is Component ? map[original] : root;
@@ -154,14 +151,8 @@ public class Object
         if (IsNull(obj)) return;
         Engine.s_destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
     }
-    public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-    public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
-    public static void DestroyObject(Object obj) => Destroy(obj, 0f);
-    public static void DontDestroyOnLoad(Object target)
-    {
-        GameObject g = target as GameObject ?? (target as Component)?.m_go;
-        if (g != null) g.transform.root.gameObject.m_dontDestroy = true;
-    }
+    // no scene is ever unloaded here, so every object already lives on
+    public static void DontDestroyOnLoad(Object target) { }
 
     // ---- Find ----
     public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -171,14 +162,11 @@ public class Object
         return null;
     }
     public static T[] FindObjectsOfType<T>() where T : Object { return Engine.ToArray<T>(Engine.FindLive(typeof(T), true)); }
-    public static Object[] FindObjectsOfType(Type type) => Engine.FindLive(type, true).ToArray();
 }
 
 public class ScriptableObject : Object
 {
     public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
-    public static ScriptableObject CreateInstance(string typeName) => CreateInstance(Engine.FindType(typeName));
-    public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 }
 
 public class TextAsset : Object
@@ -193,20 +181,12 @@ public class TextAsset : Object
 
 // ---- attributes ----
 [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-[AttributeUsage(AttributeTargets.Class)]
-public sealed class AddComponentMenu : Attribute
-{
-    public AddComponentMenu(string menuName, int order = 0) { }
-}
 [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
 public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 public sealed class RequireComponent : Attribute
 {
-    public Type m_Type0, m_Type1, m_Type2;
+    public Type m_Type0;
     public RequireComponent(Type t) => m_Type0 = t;
-    public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
-    public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
 }

@@ -64,7 +64,7 @@ internal static class Engine
     static Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
     static Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 
-    internal class InvokeEntry { public MonoBehaviour owner; public string method; public double due; public float rate; }
+    internal class InvokeEntry { public MonoBehaviour owner; public string method; public double due; }
 
     // ---- scene ----
     internal static void AddToScene(GameObject g)
@@ -180,7 +180,7 @@ internal static class Engine
         try
         {
             object r = m.Invoke(mb, args);
-            if (r is IEnumerator e) StartCoroutine(mb, e, m.Name);
+            if (r is IEnumerator e) StartCoroutine(mb, e);
         }
         catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
     }
@@ -241,7 +241,7 @@ internal static class Engine
         {
             if (!(c is MonoBehaviour mb) || mb.m_destroyed) continue;
             if (on) { Awake(mb); if (g.activeInHierarchy) Enable(mb); }
-            else { Disable(mb); StopCoroutines(mb, x => true); }
+            else { Disable(mb); StopCoroutines(mb); }
         }
         foreach (Transform t in g.transform.m_children.ToArray()) Walk(t.m_go, on);
     }
@@ -298,12 +298,12 @@ internal static class Engine
 
     static void DropBehaviour(MonoBehaviour mb)
     {
-        StopCoroutines(mb, x => true);
+        StopCoroutines(mb);
         s_invokes.RemoveAll(i => i.owner == mb);
     }
 
     // ---- coroutines ----
-    internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e, string method)
+    internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e)
     {
         if (e == null) { Debug.LogError("StartCoroutine: routine is null"); return null; }
         if (mb.m_go != null && mb.m_go.m_inScene && !mb.m_go.activeInHierarchy)
@@ -311,7 +311,7 @@ internal static class Engine
             Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
             return null;
         }
-        var co = new Coroutine { m_owner = mb, m_routine = e, m_method = method };
+        var co = new Coroutine { m_owner = mb, m_routine = e };
         Step(co);
         if (!co.m_done) s_coroutines.Add(co);
         return co;
@@ -344,7 +344,6 @@ internal static class Engine
         if (w is Coroutine c) return c.m_done;
         if (w is WaitForSeconds) return Time.s_time + 1e-6 >= co.m_waitUntil;
         if (w is WWW www) return www.isDone;
-        if (w is AsyncOperation op) return op.isDone;
         return true;
     }
 
@@ -359,14 +358,14 @@ internal static class Engine
         s_coroutines.RemoveAll(c => c.m_done);
     }
 
-    internal static void StopCoroutines(MonoBehaviour mb, Predicate<Coroutine> match)
+    internal static void StopCoroutines(MonoBehaviour mb)
     {
         foreach (Coroutine co in s_coroutines)
-            if (co.m_owner == mb && match(co)) co.m_done = true;
+            if (co.m_owner == mb) co.m_done = true;
     }
 
     // ---- invoke ----
-    internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate) => s_invokes.Add(new InvokeEntry { owner = mb, method = method, due = Time.s_time + time, rate = rate });
+    internal static void AddInvoke(MonoBehaviour mb, string method, float time) => s_invokes.Add(new InvokeEntry { owner = mb, method = method, due = Time.s_time + time });
 
     internal static void StepInvokes()
     {
@@ -374,7 +373,7 @@ internal static class Engine
         {
             if (Object.IsNull(i.owner)) { s_invokes.Remove(i); continue; }
             if (Time.s_time + 1e-6 < i.due || !i.owner.m_go.activeInHierarchy) continue;
-            if (i.rate < 0f) s_invokes.Remove(i); else i.due += Math.Max(i.rate, 1e-5f);
+            s_invokes.Remove(i);
             if (!Send(i.owner, i.method)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
         }
     }

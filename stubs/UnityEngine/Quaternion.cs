@@ -31,30 +31,11 @@ public struct Quaternion
                 return new Vector3(Wrap(Mathf.Asin(-m12)), Wrap(Mathf.Atan2(m02, m22)), Wrap(Mathf.Atan2(m10, m11)));
             return new Vector3(Wrap(m12 < 0 ? Mathf.PI / 2 : -Mathf.PI / 2), Wrap(Mathf.Atan2(-m20, m00)), 0f);
         }
-        set => this = Euler(value);
     }
     static float Wrap(float rad) { float a = rad * Mathf.Rad2Deg % 360f; if (a < 0f) a += 360f; return a >= 359.9999f ? 0f : a; }
 
     public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); return n > 0f ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : q; }
     public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-    public static float Angle(Quaternion a, Quaternion b) { float d = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f); return d > 0.999999f ? 0f : Mathf.Acos(d) * 2f * Mathf.Rad2Deg; }
-    Quaternion Scaled(float s) => new Quaternion(x * s, y * s, z * s, w * s);
-    static Quaternion Add(Quaternion a, Quaternion b) => new Quaternion(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
-    Quaternion Normalized() { float m = Mathf.Sqrt(Dot(this, this)); return m < 1e-12f ? identity : Scaled(1f / m); }
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-    {
-        t = Mathf.Clamp01(t);
-        return Add(a.Scaled(1 - t), b.Scaled(Dot(a, b) < 0f ? -t : t)).Normalized();
-    }
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-    {
-        t = Mathf.Clamp01(t);
-        float d = Dot(a, b);
-        if (d < 0f) { b = b.Scaled(-1f); d = -d; }
-        if (d > 0.9995f) return Lerp(a, b, t);
-        float th = Mathf.Acos(d), s = Mathf.Sin(th);
-        return Add(a.Scaled(Mathf.Sin((1 - t) * th) / s), b.Scaled(Mathf.Sin(t * th) / s));
-    }
     public static Quaternion FromToRotation(Vector3 from, Vector3 to)
     {
         from = from.normalized; to = to.normalized;
@@ -64,7 +45,6 @@ public struct Quaternion
         if (d < -0.999999f) { axis = Vector3.Cross(Vector3.right, from); if (axis.sqrMagnitude < 1e-6f) axis = Vector3.Cross(Vector3.up, from); }
         return AngleAxis(Mathf.Acos(Mathf.Clamp(d, -1f, 1f)) * Mathf.Rad2Deg, axis);
     }
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
     // turn +z onto forward, then roll about it so +y leans toward up
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
     {
@@ -86,8 +66,6 @@ public struct Quaternion
         Vector3 t = 2f * Vector3.Cross(u, v);
         return v + q.w * t + Vector3.Cross(u, t);
     }
-    public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
     public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
     public override int GetHashCode() => HashCode.Combine(x, y, z, w);
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine;
 
-public enum Space { World = 0, Self = 1 }
-
 public class Transform : Component, IEnumerable
 {
     internal Transform m_parent;
@@ -18,26 +16,27 @@ public class Transform : Component, IEnumerable
     public Vector3 localScale { get => m_ls; set => m_ls = value; }
     public Vector3 localEulerAngles { get => m_lr.eulerAngles; set => m_lr = Quaternion.Euler(value); }
 
-    public Transform parent { get => m_parent; set => SetParent(value, true); }
-    public void SetParent(Transform p) => SetParent(p, true);
-    public void SetParent(Transform p, bool worldPositionStays)
+    // the world position, rotation and scale stay
+    public Transform parent
     {
-        if (ReferenceEquals(p, m_parent)) return;
-        for (Transform t = p; t != null; t = t.m_parent)
-            if (t == this) { Debug.LogError("Cannot make a transform a child of itself"); return; }
-        Vector3 wp = position, ws = lossyScale;
-        Quaternion wr = rotation;
-        bool was = m_go.activeInHierarchy;
-        if (m_parent != null) m_parent.m_children.Remove(this);
-        m_parent = p;
-        if (p != null) p.m_children.Add(this);
-        if (worldPositionStays)
+        get => m_parent;
+        set
         {
+            Transform p = value;
+            if (ReferenceEquals(p, m_parent)) return;
+            for (Transform t = p; t != null; t = t.m_parent)
+                if (t == this) { Debug.LogError("Cannot make a transform a child of itself"); return; }
+            Vector3 wp = position, ws = lossyScale;
+            Quaternion wr = rotation;
+            bool was = m_go.activeInHierarchy;
+            if (m_parent != null) m_parent.m_children.Remove(this);
+            m_parent = p;
+            if (p != null) p.m_children.Add(this);
             position = wp; rotation = wr;
             Vector3 ps = p != null ? p.lossyScale : Vector3.one;
             m_ls = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+            Engine.HierarchyChanged(m_go, was);
         }
-        Engine.HierarchyChanged(m_go, was);
     }
     static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
@@ -64,32 +63,20 @@ public class Transform : Component, IEnumerable
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 lossyScale => m_parent == null ? m_ls : Vector3.Scale(m_parent.lossyScale, m_ls);
 
-    public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-    public Vector3 up => rotation * Vector3.up;
-    public Vector3 right => rotation * Vector3.right;
+    public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
     public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
-    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-    public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-    public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-    public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+    public void LookAt(Vector3 worldPosition)
     {
         Vector3 d = worldPosition - position;
-        if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
-    }
-    public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-    {
-        Quaternion q = Quaternion.Euler(euler);
-        if (relativeTo == Space.Self) m_lr = m_lr * q; else rotation = q * rotation;
+        if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, Vector3.up);
     }
 
     public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
     public int childCount => m_children.Count;
     public Transform GetChild(int index) => m_children[index];
-    public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
     public Transform Find(string name)
     {

@@ -42,15 +42,14 @@ public class WWW : IDisposable
 
     void FetchHttp()
     {
-        using var handler = new HttpClientHandler { Proxy = HttpClient.DefaultProxy, UseProxy = true };
-        using var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(30) };
+        // a new client's handler goes through HttpClient.DefaultProxy, the process proxy setting
+        using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         using HttpResponseMessage r = client.GetAsync(url).GetAwaiter().GetResult();
         if (r.IsSuccessStatusCode) m_bytes = r.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
         else error = (int)r.StatusCode + " " + r.ReasonPhrase;
     }
 
     public byte[] bytes => error == null ? m_bytes : null;
-    public string text => bytes == null ? "" : Engine.DecodeText(bytes);
     public Texture2D texture
     {
         get
