@@ -157,6 +157,7 @@ public class AnimationEffect : MonoBehaviour
         int evtType = evt.intParameter;
         if (evtType == PARTICLE_EVENT)
         {
+            this.PlayEffects(evt.stringParameter.Split("|".ToCharArray()));
         }
         else if (evtType == AUDIO_EVENT)
         {
@@ -234,7 +235,7 @@ public class TrailFadeListener : MonoBehaviour
         }
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         instances.Remove(this.gameObject);
     }

@@ -82,8 +82,8 @@ public class ObjectPool : Singleleton<ObjectPool>
 			}
 			List<BaseView> list = _viewDict[name];
 			// The limit comes from _viewCountDict and is 1 when absent (a single cached view per
-			// name); views past it are destroyed. A view already in the list is not added twice.
-			if( list.Count >= count )
+			// name); views past it are destroyed. A view already in the list is left as it is.
+			if( !list.Contains( view ) && list.Count >= count )
 			{
 				view.Destroy();
 			}

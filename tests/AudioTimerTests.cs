@@ -161,8 +161,8 @@ public class AudioTimerTests
     [Fact]
     public void IntervalTimersAndTickersRunOnTheTickerEngine()
     {
-        TestScene.Reset();
-        Ticker.Init();
+        TestScene.Reset().AddComponent<GameStart>();
+        PlayerLoop.RunFrame();
         var got = new List<object>();
         UserTimer timer = UserTimer.New(0.1f, got.Add, "tick");
         timer.Start();

@@ -11,9 +11,8 @@ public class BootTests
     [Fact]
     public void BootReachesGameMainOnTheShippedData()
     {
-        Reset();
+        GameObject starter = Reset();
         Program.Prepare(Root, RuntimePlatform.WindowsPlayer);
-        GameObject starter = Program.BuildScene();
         starter.AddComponent<GameStart>();
 
         Assert.True(PlayerLoop.RunUntil(() => Program.MainStarted(starter), 1500));

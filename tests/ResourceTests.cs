@@ -358,16 +358,17 @@ public class ResourceTests
         PlayerLoop.RunFrame();
         Assert.True(hero == null);
 
-        // views: one returned view per borrowed name is kept closed and lent again
+        // views: one returned view per borrowed name is kept closed and lent again, also when returned twice
         Assert.Null(Objects.BorrowView("Bag"));
         BaseView view = new GameObject("Bag").AddComponent<BaseView>();
         BaseView extra = new GameObject("Bag2").AddComponent<BaseView>();
         BaseView stranger = new GameObject("Shop").AddComponent<BaseView>();
         Objects.ReturnView("Bag", view);
+        Objects.ReturnView("Bag", view);
         Objects.ReturnView("Bag", extra);
         Objects.ReturnView("Shop", stranger);
         PlayerLoop.RunFrame();
-        Assert.False(view.gameObject.activeSelf);
+        Assert.True(view != null && !view.gameObject.activeSelf);
         Assert.True(extra == null && stranger == null);
         Assert.Same(view, Objects.BorrowView("Bag"));
         Assert.Null(Objects.BorrowView("Bag"));

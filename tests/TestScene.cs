@@ -55,7 +55,6 @@ public static class TestScene
         PanelShield.instance = null;
         Utils.ClearLightMap();
         Clear(typeof(UITweenerController), "_resGODict");
-        Clear(typeof(TrailFadeListener), "instances");
         object tools = game.GetType("MonitorToolsManager").GetProperty("Instance", Statics).GetValue(null);
         Clear(tools, "_usableQueue");
         TickManager.instance.AddTick((ITick)tools);

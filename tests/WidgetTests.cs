@@ -1,7 +1,9 @@
 // Formation drag and drop, chat links, faces and html text, animations, tweeners from a template,
 // animation-event effects, the sprite animation test screen, the camera and the debug panel.
 using System;
+using System.Collections;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static TestScene;
@@ -258,7 +260,7 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
         Assert.Equal("B", shown());
 
         hero.SendMessage("OnAnimationEvent", new AnimationEvent { intParameter = 0, stringParameter = "fxA" });
-        Assert.Equal("B", shown());
+        Assert.Equal("AB", shown());
         hero.SendMessage("OnAnimationEvent", new AnimationEvent { intParameter = 1, stringParameter = "fxA|trail" });
         Assert.Equal("ABT", shown());
         Assert.True(fxA.GetComponent<ParticleSystem>().isPlaying);
@@ -273,6 +275,10 @@ ChatPanel = { SetRolePanelPos = R('role'), ReplyPersonHandler = R('reply'), Requ
         Assert.Equal("B", shown());
         effect.HideAllBindEffects();
         Assert.Equal("", shown());
+        // destroying the model takes its trail listener out of the one-per-object table
+        UnityEngine.Object.Destroy(hero);
+        PlayerLoop.RunFrame();
+        Assert.False(((IDictionary)typeof(TrailFadeListener).GetField("instances", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Contains(trail));
         NoException();
     }
 
