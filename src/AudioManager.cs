@@ -324,7 +324,9 @@ public class AudioManager : Singleleton<AudioManager>
 
 	private void PlayAudio(string clipName,AudioClip ac)
 	{
-		// Throws if no request is stored under this clip name.
+		// Nothing plays when no request is stored under this clip name (cleared by
+		// ClearAudioSource, or already played for an earlier request).
+		if (!_dicAudioCallback.ContainsKey(clipName))return;
 		AudioPremeter ap = _dicAudioCallback[clipName];
 		if (ap.mAudioSource == null)return;
 		

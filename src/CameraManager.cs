@@ -6,8 +6,8 @@ public class CameraManager:Singleleton<CameraManager>  {
 	private Transform _transform = null;
 
 	/// <summary>
-	/// Camera.main must exist when the singleton is first created. A sibling object records the
-	/// starting pose that Reset returns to.
+	/// Camera.main must exist when the singleton is first created. A sibling object, kept across
+	/// scene loads as the camera is, records the starting pose that Reset returns to.
 	/// </summary>
 	public CameraManager()
 	{
@@ -22,6 +22,7 @@ public class CameraManager:Singleleton<CameraManager>  {
 			obj.transform.parent = _mainCamera.transform.parent;
 			obj.transform.rotation = _mainCamera.transform.rotation;
 			_transform = obj.transform;
+			UnityEngine.Object.DontDestroyOnLoad(obj);
 		}	
 	}
 

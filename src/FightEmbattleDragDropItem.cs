@@ -86,7 +86,8 @@ public class FightEmbattleDragDropItem : UIDragDropItem
 
         RaycastHit hit;
 
-        // A drop that hits no collider skips setting swapSuccess and DragEndChangeState.
+        // A drop that hits no collider skips setting swapSuccess and DragEndChangeState and only
+        // clears the drop marker.
         if (Physics.Raycast(ray, out hit))
         {
             Log.EditorLog(string.Format("raycast hit: {0}", hit.collider.gameObject.name));
@@ -112,6 +113,13 @@ public class FightEmbattleDragDropItem : UIDragDropItem
             }
             swapSuccess = true;
             DragEndChangeState(gameObject, hit.collider.gameObject);
+        }
+        else
+        {
+            object[] param = new object[2];
+            param[0] = false;
+            param[1] = this.OrderId;
+            Singleleton<LuaManager>.instance.CallLuaFunction("FightingEmbattlePanel.SetDownEmbSprite", 2, param);
         }
     }
 
@@ -193,7 +201,8 @@ public class FightEmbattleDragDropItem : UIDragDropItem
                 Singleleton<LuaManager>.instance.CallLuaFunction("FightingEmbattlePanel.SwapOrder", 2, param);
      
             }
-            // The drop marker is cleared only here on a swap, or in the canDo 0 branch.
+            // The drop marker is cleared here on a swap, in the canDo 0 branch, or on a drop on
+            // nothing.
             object[] param1 = new object[2];
             param1[0] = false;
             param1[1] = this.OrderId;

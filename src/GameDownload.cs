@@ -102,18 +102,25 @@ public class GameDownload : Singleleton<GameDownload>
                 seperateRootPath = Singleleton<GameUpdate>.instance.GetCachePath(PathType.FILE) + "/";
                 Debug.Log("totalResCount = " + totalResCount);
                 GameLoginLoading.instance.SwapTip(true, "分离资源");
+                List<Coroutine> copies = new List<Coroutine>();
                 foreach (string path in fileDict.Keys)
                 {
                     copyResCount++;
                     if (copyResCount < copyResCountOneTime)
                     {
-                        _gameStart.StartCoroutine(WriteStreaingToCache(path));
+                        copies.Add(_gameStart.StartCoroutine(WriteStreaingToCache(path)));
                     }
                     else
                     {
                         copyResCount = 0;
+                        copies.Clear();
                         yield return _gameStart.StartCoroutine(WriteStreaingToCache(path));
                     }
+                }
+                //等待最后一批拷贝完成
+                foreach (Coroutine copy in copies)
+                {
+                    yield return copy;
                 }
             }
         }
@@ -517,6 +524,7 @@ public class GameDownload : Singleleton<GameDownload>
                 {
                     Debug.Log("读取补丁包流过程失败");
                     fStream.Close();
+                    myStream.Close();
                     catchError = true;
                     yield break;
                 }
@@ -566,6 +574,7 @@ public class GameDownload : Singleleton<GameDownload>
             HttpWebRequest myRequest = (HttpWebRequest)HttpWebRequest.Create(url);
             HttpWebResponse myResponse = (HttpWebResponse)myRequest.GetResponse();
             length = myResponse.ContentLength;
+            myResponse.Close();
             Debug.Log("获取文件大小 url:" + url + " length:" + length);
         }
         catch(Exception)

@@ -161,7 +161,8 @@ public class GameStart : MonoBehaviour
             GameLoginLoading.instanceNull = false;
         }
 
-        w.assetBundle.Unload(false);
+        if (w.assetBundle != null)
+            w.assetBundle.Unload(false);
         w.Dispose();
 
         if (GameLoginLoading._callback != null)
@@ -202,12 +203,15 @@ public class GameStart : MonoBehaviour
                 Log.ELog("Assembly-CSharp type == null " + (type == null));
                 Log.ELog("gameObject.AddComponent(type) main == null " + (com == null));
 #endregion
-                www.assetBundle.Unload(false);
-                www.Dispose();
             }
             catch (Exception e)
             {
                 Debug.LogError(e);
+            }
+            finally
+            {
+                www.assetBundle.Unload(false);
+                www.Dispose();
             }
         }
 

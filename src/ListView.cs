@@ -302,8 +302,8 @@ public class ListView : MonoBehaviour
 		ListItem firstItem = _items.Count > 0 ? _items.First.Value : null;
 		GameObject firstHookGo = _hookGos.Count > 0 ? _hookGos.First.Value : null;
 		
+		// CreateHookForItem already made the hook a child of this list.
 		GameObject hookGo = CreateHookForItem(item);
-		NGUITools.AddChild(this.gameObject, hookGo);
 		
 		_items.AddFirst(item);
 		_hookGos.AddFirst(hookGo);
@@ -354,8 +354,8 @@ public class ListView : MonoBehaviour
 		ListItem lastItem = _items.Count > 0 ? _items.Last.Value : null;
 		GameObject lastHookGo = _hookGos.Count > 0 ? _hookGos.Last.Value : null;
 		
+		// CreateHookForItem already made the hook a child of this list.
 		GameObject hookGo = CreateHookForItem(item);
-		NGUITools.AddChild(this.gameObject, hookGo);
 		
 		_items.AddLast(item);
 		_hookGos.AddLast(hookGo);
@@ -422,7 +422,13 @@ public class ListView : MonoBehaviour
 		GameObject hookGo = NGUITools.AddChild(this.gameObject);
 		
 		// Hook对象作为ListItem.go的父节点
-		NGUITools.AddChild(hookGo, item.go);
+		// The item itself moves to the hook's origin; NGUITools.AddChild would make a copy of it.
+		Transform itemTrans = item.go.transform;
+		itemTrans.parent = hookGo.transform;
+		itemTrans.localPosition = Vector3.zero;
+		itemTrans.localRotation = Quaternion.identity;
+		itemTrans.localScale = Vector3.one;
+		item.go.layer = hookGo.layer;
 		
 		// 获取相对于父节点的边界范围
 		Bounds relativeBounds = NGUIMath.CalculateRelativeWidgetBounds(hookGo.transform, item.go.transform, true);

@@ -33,8 +33,8 @@ public class Logger
 			foreach (object obj in args)
             {
 				// Each argument is followed by a space: ("hp", 3) gives "hp 3 ". A null argument
-				// throws.
-				sb.Append (obj.ToString()+" ");
+				// gives an empty word.
+				sb.Append (obj+" ");
 			}
 			string msg = sb.ToString();
 			record.Log(msg);
@@ -62,7 +62,7 @@ public class Logger
             StringBuilder sb = new StringBuilder ();
             foreach (object obj in args)
             {
-                sb.Append (obj.ToString()+" ");
+                sb.Append (obj+" ");
             }
             string msg = sb.ToString();
             record.LogError(msg);
@@ -95,7 +95,7 @@ public class Logger
             StringBuilder sb = new StringBuilder ();
             foreach (object obj in args)
             {
-                sb.Append (obj.ToString()+" ");
+                sb.Append (obj+" ");
             }
             string msg = sb.ToString();
             record.LogWarn(msg);

@@ -248,7 +248,8 @@ public class ObjectPool : Singleleton<ObjectPool>
 				removeResourcesName.Add( resName );
 				continue;
 			}
-			int length = _lengthDic[resName];
+			// A name whose shared count was already removed by a sprite or texture counts as 0.
+			int length = _lengthDic.ContainsKey( resName ) ? _lengthDic[resName] : 0;
 			if( length <= VIEW_CACHE_COUNT )
 			{
 				removeResourcesName.Add( resName );
@@ -274,9 +275,9 @@ public class ObjectPool : Singleleton<ObjectPool>
 				removeResourcesName.Add( resName );
 				continue;
 			}
-			// Sprites and textures need a count added with AddResCount under the same name, since
-			// Add2DSprite and AddTexture add none. Otherwise this indexer throws.
-			if( _lengthDic[resName] <= 0 )
+			// Add2DSprite and AddTexture add no count, so a name without one (never counted, or
+			// removed with an object of the same name) counts as 0.
+			if( !_lengthDic.ContainsKey( resName ) || _lengthDic[resName] <= 0 )
 			{
 				removeResourcesName.Add( resName );
 			}
@@ -300,7 +301,7 @@ public class ObjectPool : Singleleton<ObjectPool>
 				removeResourcesName.Add( resName );
 				continue;
 			}
-			if( _lengthDic[resName] <= 0 )
+			if( !_lengthDic.ContainsKey( resName ) || _lengthDic[resName] <= 0 )
 			{
 				removeResourcesName.Add( resName );
 			}

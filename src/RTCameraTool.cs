@@ -38,10 +38,10 @@ class RTCameraTool
         // stretched. For example, 512x256 gives aspect 2.
         _rtCam.aspect = (float)uiTex.width / (float)uiTex.height;
         // This texture comes from the temporary pool, so Dispose must return it with
-        // ReleaseTemporary.
-        _rt = RenderTexture.GetTemporary((int)viewportSize.x, (int)viewportSize.y, 24);
+        // ReleaseTemporary. Anti-aliasing is asked of the pool, since a texture it hands out again
+        // is already created and can't change it.
+        _rt = RenderTexture.GetTemporary((int)viewportSize.x, (int)viewportSize.y, 24, RenderTextureFormat.Default, RenderTextureReadWrite.Default, 4);
         _rt.name = uiTex.name;
-        _rt.antiAliasing = 4;
         _rtCam.targetTexture = _rt;
 
         uiTex.shader = UIModel3DUtil.ShaderForUIModel3DTex;

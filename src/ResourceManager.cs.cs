@@ -311,8 +311,8 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
             { 
                 BinaryFormatter formatter = new BinaryFormatter();
                 // The binder restricts deserialization to mscorlib strings, string arrays and
-                // generic collections. Any other type throws SerializationException, which the
-                // catch below turns into a null table reported as bad dependency info.
+                // generic collections of those. Any other type throws SerializationException,
+                // which the catch below turns into a null table reported as bad dependency info.
                 formatter.Binder = new DepInfoBinder();
                 try
                 {
@@ -407,7 +407,11 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 									// Once the count reaches zero, both the count and the loaded
 									// flag are removed and the dependency bundle leaves the pool.
 									// The next effect that needs this dependency will then load it
-									// again instead of calling back with null.
+									// again instead of calling back with null. A count already
+									// cleared by the effectDepResUnload setter is skipped.
+									if (!_effectDepRefCountDict.ContainsKey (curDepResFullPath)) {
+										continue;
+									}
 									_effectDepRefCountDict [curDepResFullPath]--;
 									if (_effectDepRefCountDict [curDepResFullPath] <= 0) {
 										_effectDepRefCountDict.Remove (curDepResFullPath);
@@ -461,15 +465,25 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 	}
 
 	/// <summary>
-	/// 依赖信息反序列化时只允许基础集合类型
+	/// 依赖信息反序列化时只允许基础集合类型，泛型参数也只能是字符串或基础集合类型
 	/// </summary>
 	private sealed class DepInfoBinder : SerializationBinder {
 		public override Type BindToType(string assemblyName, string typeName) {
 			if (assemblyName != null && typeName != null && assemblyName.StartsWith("mscorlib")
 				&& (typeName == "System.String" || typeName == "System.String[]" || typeName.StartsWith("System.Collections.Generic."))) {
-				return Type.GetType(typeName + ", " + assemblyName);
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type != null && IsAllowed(type)) {
+					return type;
+				}
 			}
 			throw new SerializationException("不允许的类型：" + typeName);
+		}
+
+		private static bool IsAllowed(Type type) {
+			if (type.IsArray) {
+				return IsAllowed(type.GetElementType());
+			}
+			return type == typeof(string) || (type.Namespace == "System.Collections.Generic" && Array.TrueForAll(type.GetGenericArguments(), IsAllowed));
 		}
 	}
 
@@ -1000,13 +1014,13 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 	private void StartLoad() {
 		// Starts at most one queued oper per call. Each completion or failure calls this again, so
 		// the queue drains one load at a time as slots free.
-		if (_curLoadCount <= MAX_CON && _waitLoadList.Count > 0) {
+		if (_curLoadCount < MAX_CON && _waitLoadList.Count > 0) {
 			LoadOper oper = _waitLoadList [0];
 			_waitLoadList.RemoveAt (0);
-			// Execute may finish synchronously and re-enter Rhandler, which decrements the count.
-			// The count is incremented after Execute, so the two can briefly interleave.
-			oper.Execute ();
+			// Execute may finish synchronously and re-enter Rhandler, which decrements the count,
+			// so the count is incremented before Execute.
 			_curLoadCount++;
+			oper.Execute ();
          
 			if (Utils.debugLoad) {
 				LoadStats stats = GetLoadStatus (oper.url);

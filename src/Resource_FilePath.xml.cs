@@ -135,6 +135,7 @@ public class ResourceFilePath
         yield return www;
         if (www.error != null)
         {
+            Log.ELog("GetFilePathDict error = " + www.error);
             www.Dispose();
         }
         else
@@ -145,7 +146,7 @@ public class ResourceFilePath
             {
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
-                var result = System.Text.Encoding.ASCII.GetString(txt.bytes);
+                var result = System.Text.Encoding.UTF8.GetString(txt.bytes).TrimStart('\uFEFF');
 
                 doc.LoadXml(result);
 
@@ -154,15 +155,15 @@ public class ResourceFilePath
                 {
                     fileDict[node.GetAttribute("path")] = string.Empty;
                 }
-
-                www.assetBundle.Unload(false);
-                www.Dispose();
-
-
             }
             catch (Exception e)
             {
                 Log.ELog(e);
+            }
+            finally
+            {
+                www.assetBundle.Unload(false);
+                www.Dispose();
             }
         }
     }

@@ -30,7 +30,7 @@ public class UITweenerController : MonoBehaviour {
             return;
         }
 
-        ResourceManager.instance.GetUITweenerRes(_resPath, OnResLoaded);
+        ResourceManager.instance.GetUITweenerRes(_resPath, res => OnResLoaded(resPath, res));
     }
 
     public void PlayTweeners()
@@ -51,13 +51,22 @@ public class UITweenerController : MonoBehaviour {
         }
     }
 
-    private void OnResLoaded(GameObject res)
+    /// <summary>
+    /// The template is cached under the path that was loaded. A template that another controller
+    /// cached for it meanwhile is used instead of a second copy.
+    /// </summary>
+    private void OnResLoaded(string resPath, GameObject res)
     {
+        if (_resGODict.ContainsKey(resPath))
+        {
+            GetUITweenersFromRes(resPath, _callback);
+            return;
+        }
         var obj = Instantiate(res) as GameObject;
         // The template survives scene loads and is kept inactive, so its own tweeners never play.
         DontDestroyOnLoad(obj);
         AddTweenerComponents(obj);
-        _resGODict[_resPath] = obj;
+        _resGODict[resPath] = obj;
         obj.SetActive(false);
         if (_callback != null) _callback();
     }

@@ -112,24 +112,21 @@ public class Utils
 
     }
 
-    static Action<GameObject> callBack = null;
     public static void GetGameObject(string cartoonName, Action<GameObject> action)
     {
-        // There is one shared callback. A second request before the first load finishes replaces
-        // it, and the first loaded object goes to the newer action.
-        callBack = action;
+        // Each request keeps its own action, so a second request before the first load finishes
+        // gets its own copy.
 
        
 
-        ResourceManager.instance.GetCartoon(cartoonName, OnLoadSucces);
+        ResourceManager.instance.GetCartoon(cartoonName, oper => OnLoadSucces(oper, action));
 
     }
 
-    static void OnLoadSucces(LoadOper oper)
+    static void OnLoadSucces(LoadOper oper, Action<GameObject> callBack)
     {
         GameObject obj = (GameObject)GameObject.Instantiate(oper.bytes);
         callBack(obj);
-        callBack = null;
     }
 
     /* 扩展字库缓存

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.IO;
+using System.Linq;
 using Engine;
 using UnityEngine;
 using Xunit;
@@ -22,6 +24,15 @@ public class BootTests
         Assert.Equal("1.0.0.2", VersionManager.instance.assetServerVersion.ToString());
         Assert.NotNull(GameLoginLoading.instance.transform.Find("BottomAnchor/heroModel").GetComponent<Model3DMonitor>().model);
         Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/patch.txt"));
+        NoException();
+
+        // a loading screen bundle that fails to load still hands on to the callback
+        File.Delete(Application.streamingAssetsPath + "/UI/LoginLoading/LoginLoading.assetbundle");
+        bool called = false;
+        GameLoginLoading._callback = () => called = true;
+        starter.GetComponent<GameStart>().CoroutineUI();
+        PlayerLoop.RunFrame();
+        Assert.True(called);
         NoException();
     }
 
@@ -158,14 +169,17 @@ public class BootTests
         Streaming("version.txt", "v");
         Streaming("UI/Login/Login.assetbundle", "b");
         Streaming("UI/Login/Login.assetbundle.meta", "m");
+        Streaming("UI/登录/Login.assetbundle", "b");
         Streaming("FilePath.assetbundle", "old list");
         ResourceFilePath.CreateFilePath();
-        string list = File.ReadAllText(Application.dataPath + "/Resources/FilePath.txt");
-        Bundle(Application.streamingAssetsPath + "/FilePath.assetbundle", "FilePath.txt", list);
+        // the saved list goes into the bundle as it is, byte order mark and all
+        byte[] list = File.ReadAllBytes(Application.dataPath + "/Resources/FilePath.txt");
+        using (var zip = System.IO.Compression.ZipFile.Open(Streaming("FilePath.assetbundle", ""), System.IO.Compression.ZipArchiveMode.Update))
+            Entry(zip, "FilePath.txt", list);
 
         var read = ResourceFilePath.GetFilePathDict();
         while (read.MoveNext()) { }
-        Assert.Equal(new[] { "version.txt", "UI/Login/Login.assetbundle" }, ResourceFilePath.fileDict.Keys);
+        Assert.Equal(new[] { "UI/Login/Login.assetbundle", "UI/登录/Login.assetbundle", "version.txt" }, ResourceFilePath.fileDict.Keys.OrderBy(k => k, System.StringComparer.Ordinal));
     }
 
     [Fact]
@@ -228,5 +242,18 @@ public class BootTests
         Assert.True(PlayerLoop.RunUntil(() => done, 300));
         Assert.True(File.Exists(Cache("stale.txt")));
         Assert.False(File.Exists(Cache("UIDependence.assetbundle")));
+
+        // A copy that ends in a part batch has written every file when it ends.
+        foreach (string path in ResourceFilePath.fileDict.Keys) File.Delete(Cache(path));
+        GameDownload.instance.HasSeperateResourceToSD = false;
+        bool copied = false;
+        start.StartCoroutine(CopyThenCheck(start, () => copied = ResourceFilePath.fileDict.Keys.All(p => File.Exists(Cache(p)))));
+        Assert.True(PlayerLoop.RunUntil(() => copied, 100));
+    }
+
+    static IEnumerator CopyThenCheck(GameStart start, System.Action check)
+    {
+        yield return start.StartCoroutine(GameDownload.instance.SeperateResourceToSD());
+        check();
     }
 }

@@ -37,13 +37,13 @@ public class LogConvertTests
 
             Flags(true);
             Log.ELog("boot");
-            Logger.Log("hp", 3);
+            Logger.Log("hp", null, 3);
             Logger.LogWarn("low", 1);
             Logger.LogError("lost", new Exception("gone"));
             string[] lines = Read(file).Split("\r\n");
             Assert.Equal(5, lines.Length);
             Assert.Matches(@"^\[INFO:\d{4}-\d\d-\d\d \d\d:\d\d:\d\d:\d{3}\]boot$", lines[0]);
-            Assert.EndsWith("]hp 3 ", lines[1]);
+            Assert.EndsWith("]hp  3 ", lines[1]);
             Assert.StartsWith("[WARN:", lines[2]);
             Assert.Matches(@"^\[ERROR:.*\]lost\n错误类型：gone\n", lines[3]);
             Assert.Matches(@"^\[\d\d:\d\d:\d\d\.\d{3}\]boot$", Debug.logged[0]);
@@ -117,9 +117,11 @@ public class LogConvertTests
         TestScene.Bundle(Application.streamingAssetsPath + "/Prefab/Cartoon/Boss.assetbundle", "Boss.prefab",
             "Boss position=5,0,0\n  body | SkinnedMeshRenderer boundsCenter=0,1,0 boundsSize=1,2,1 props=_Gray,_Tint shader=Transparent/Cutout/Diffuse\n"
             + "  cape | MeshRenderer boundsCenter=0,3,0 boundsSize=2,2,2");
-        GameObject boss = null;
+        GameObject boss = null, twin = null;
         Utils.GetGameObject("Boss", go => boss = go);
+        Utils.GetGameObject("Boss", go => twin = go);
         PlayerLoop.RunFrames(2);
+        Assert.True(twin != null && twin != boss);
         Renderer body = boss.transform.Find("body").GetComponent<Renderer>(), cape = boss.transform.Find("cape").GetComponent<Renderer>();
         Bounds bounds = Utils.GenModelMaxBounds(boss);
         Assert.True(bounds.min == new Vector3(-1, 0, -1) && bounds.max == new Vector3(1, 4, 1));

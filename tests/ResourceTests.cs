@@ -231,6 +231,14 @@ public class ResourceTests
         Assert.NotNull(Pool.GetOper(t1).bundle);
         RM.effectDepResUnload = true;
         Assert.False(Pooled(t1));
+
+        // the flag set again while a dependency still loads: the effect is built all the same
+        RM.GetEffect("Fire", op => built++);
+        PlayerLoop.RunFrame();
+        RM.effectDepResUnload = true;
+        PlayerLoop.RunFrame();
+        Assert.Equal(3, built);
+        NoException();
     }
 
     [Fact]
@@ -348,6 +356,12 @@ public class ResourceTests
         Objects.CleanObject();
         Assert.True(Objects.TDSpriteDic.ContainsKey("UI/Frames/Run.assetbundle"));
         Assert.False(Objects.textureDict.ContainsKey("UI/Tex/Bg.assetbundle"));
+        // a name nobody counts, cached as an object and as sprites, leaves both caches
+        Objects.CacheObject("Run", new GameObject("Run"));
+        Objects.Add2DSprite("Run", first);
+        RM.CutObjectCount("Run");
+        Objects.CleanObject();
+        Assert.False(Objects.TDSpriteDic.ContainsKey("Run") || Objects.HasObject("Run", ResourceType.Default));
 
         GameObject hero = new GameObject("Hero");
         Objects.CacheObject("Hero", hero);

@@ -105,7 +105,7 @@ FightingEmbattlePanel = { SetDownEmbSprite = R('fdown'), SwapOrder = R('fswap'),
         Drag(items[0], 0, -300);
         Assert.EndsWith("alpha,1,false;down,false,1", Recorded());
         Drag(items[2], 0, -300);
-        Assert.Equal("fdown,true,5", Recorded());
+        Assert.Equal("fdown,true,5;fdown,false,5", Recorded());
         Assert.Equal(new Vector3(-300, 200, 0), items[2].transform.localPosition);
 
         Lua("canDrag = false");

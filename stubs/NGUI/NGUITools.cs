@@ -23,19 +23,6 @@ public static class NGUITools
 		t.localScale = Vector3.one;
 		return go;
 	}
-
-	// Moves the given object under parent, keeping its local position, rotation and scale.
-	public static GameObject AddChild(GameObject parent, GameObject child)
-	{
-		Transform t = child.transform;
-		Vector3 pos = t.localPosition, scale = t.localScale;
-		Quaternion rot = t.localRotation;
-		t.parent = parent.transform;
-		t.localPosition = pos;
-		t.localRotation = rot;
-		t.localScale = scale;
-		return child;
-	}
 }
 
 public static class NGUIMath

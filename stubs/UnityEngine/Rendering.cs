@@ -131,17 +131,19 @@ public class Texture2D : Texture
     }
 }
 
+public enum RenderTextureFormat { Default }
+public enum RenderTextureReadWrite { Default }
+
 public class RenderTexture : Texture
 {
     internal static readonly List<RenderTexture> s_free = new List<RenderTexture>();
-    int m_depth;
-    public int antiAliasing { get; set; } = 1;
+    int m_depth, m_antiAliasing;
 
-    // released temporaries are handed out again for the same size and depth
-    public static RenderTexture GetTemporary(int width, int height, int depthBuffer)
+    // released temporaries are handed out again for the same size, depth and anti-aliasing
+    public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
     {
-        RenderTexture rt = s_free.Find(t => !t.m_destroyed && t.m_width == width && t.m_height == height && t.m_depth == depthBuffer);
-        if (rt == null) return new RenderTexture { m_width = width, m_height = height, m_depth = depthBuffer, name = "TempBuffer " + width + "x" + height };
+        RenderTexture rt = s_free.Find(t => !t.m_destroyed && t.m_width == width && t.m_height == height && t.m_depth == depthBuffer && t.m_antiAliasing == antiAliasing);
+        if (rt == null) return new RenderTexture { m_width = width, m_height = height, m_depth = depthBuffer, m_antiAliasing = antiAliasing, name = "TempBuffer " + width + "x" + height };
         s_free.Remove(rt);
         return rt;
     }
