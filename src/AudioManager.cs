@@ -102,24 +102,24 @@ public class AudioManager : Singleleton<AudioManager>
 		_sysAudioDic = sysAudioDic;
 
         // Both cameras must exist when Init runs; if one is missing, its source stays null.
-        GameObject camera1 = GameObject.Find("Main Camera");
-        GameObject camera2 = GameObject.Find("UI Root/Camera");
-        if (camera1) 
+        GameObject mainCamera = GameObject.Find("Main Camera");
+        GameObject uiCamera = GameObject.Find("UI Root/Camera");
+        if (mainCamera) 
         {
-            _combatAudioSource = camera1.GetComponent<AudioSource>();
+            _combatAudioSource = mainCamera.GetComponent<AudioSource>();
             if (_combatAudioSource == null)
             {
-                _combatAudioSource = camera1.AddComponent<AudioSource>();
+                _combatAudioSource = mainCamera.AddComponent<AudioSource>();
             }
             // The combat source carries background music, so it loops by default.
             _combatAudioSource.loop = true;
         }
-        if (camera2)
+        if (uiCamera)
         {
-            _uiAudioSource = camera2.GetComponent<AudioSource>();
+            _uiAudioSource = uiCamera.GetComponent<AudioSource>();
             if (_uiAudioSource == null)
             {
-                _uiAudioSource = camera2.AddComponent<AudioSource>();
+                _uiAudioSource = uiCamera.AddComponent<AudioSource>();
             }
         }
 

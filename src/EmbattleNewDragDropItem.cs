@@ -199,8 +199,8 @@ public class EmbattleNewDragDropItem : UIDragDropItem
         //0·方、1·.交换、2下阵
         object[] objParam = Singleleton<LuaManager>.instance.CallLuaFunction("EmbattleBottomPanel.JudgeIfCanDragDrop", 1, 0);
         //撤下阵
-        bool isbooleanVal = (bool)objParam[0];
-        if (!isbooleanVal)
+        bool canDragDrop = (bool)objParam[0];
+        if (!canDragDrop)
         {
             return 0;
         }

@@ -150,8 +150,8 @@ public class FightEmbattleDragDropItem : UIDragDropItem
         //0·方、1·.交换、2下阵
         object[] objParam = Singleleton<LuaManager>.instance.CallLuaFunction("FightingEmbattlePanel.JudgeIfCanDragDrop", 1, 0);
         //撤下阵
-        bool isbooleanVal = (bool)objParam[0];
-        if (!isbooleanVal)
+        bool canDragDrop = (bool)objParam[0];
+        if (!canDragDrop)
         {
             return 0;
         }

@@ -148,7 +148,7 @@ class RTCameraTool
         // The box starts at the origin with zero size, so the result always contains the pivot.
         // With no renderers it stays an empty box at the origin.
         Bounds bounds = new Bounds();
-        var temp = model.transform.position;
+        var oldModelPos = model.transform.position;
         // The model sits at the origin while it is measured, so the bounds are relative to its
         // pivot. Its position is restored afterwards.
         model.transform.position = new Vector3(0, 0, 0);
@@ -160,7 +160,7 @@ class RTCameraTool
                 bounds.Encapsulate(node.bounds);
             }
         }
-        model.transform.position = temp;
+        model.transform.position = oldModelPos;
 
         return bounds;
     }

@@ -1251,9 +1251,9 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
             string url = Singleleton<GameUpdate>.instance.GetCachePath(PathType.FILE) + "/" + path;
             // Creates the parent directory of the target file. The cache root is joined with "/",
             // so the search for the last "/" always finds one.
-            string str1 = url.Substring(0, url.LastIndexOf("/"));
-            if (!Directory.Exists(str1))
-                Directory.CreateDirectory(str1);
+            string dir = url.Substring(0, url.LastIndexOf("/"));
+            if (!Directory.Exists(dir))
+                Directory.CreateDirectory(dir);
 
             // FileMode.Create truncates any existing file, so each write replaces the whole
             // content.

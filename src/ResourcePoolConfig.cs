@@ -42,9 +42,9 @@ public class ResourcePoolConfig
 
     static void OnLoadTxt(LoadOper oper)
     {
-        string tring = (oper.bytes as TextAsset).text;
+        string json = (oper.bytes as TextAsset).text;
 
-        List<object> jsonArray = Json.Deserialize(tring) as List<object>;
+        List<object> jsonArray = Json.Deserialize(json) as List<object>;
         
         for (int i = 0; i < jsonArray.Count; i++)
         {

@@ -36,18 +36,18 @@ public class UITweenerController : MonoBehaviour {
     public void PlayTweeners()
     {
         if (!HasTweeners()) return;
-        foreach (var triger in _tweenerList)
+        foreach (var tweener in _tweenerList)
         {
-            triger.PlayForward();
+            tweener.PlayForward();
         }
     }
 
     public void ResetTweeners()
     {
         if (!HasTweeners()) return;
-        foreach (var triger in _tweenerList)
+        foreach (var tweener in _tweenerList)
         {
-            triger.ResetToBeginning();
+            tweener.ResetToBeginning();
         }
     }
 

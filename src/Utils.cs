@@ -228,7 +228,7 @@ public class Utils
     public static Bounds GenModelMaxBounds(GameObject model)
     {
         Bounds bounds = new Bounds();
-        var temp = model.transform.position;
+        var oldModelPos = model.transform.position;
         model.transform.position = new Vector3(0, 0, 0);
         Renderer[] nodes = model.GetComponentsInChildren<Renderer>();
         if (nodes != null && nodes.Length > 0)
@@ -238,7 +238,7 @@ public class Utils
                 bounds.Encapsulate(node.bounds);
             }
         }
-        model.transform.position = temp;
+        model.transform.position = oldModelPos;
 
         return bounds;
     }
