@@ -80,8 +80,7 @@ public class AnimQueue : MonoBehaviour
 				// Entries sharing a delay start together. Delays {0, 500, 500} make two groups.
 				_animDict.Add(delay, new List<Animator>());
 			}
-			List<Animator> tempList = _animDict[delay];
-			tempList.Add(anim);
+			_animDict[delay].Add(anim);
 		}
 	}
 

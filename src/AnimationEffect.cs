@@ -15,7 +15,7 @@ public class AnimationEffect : MonoBehaviour
     /// Particle events match an intParameter of 0, which is also the default when an animation
     /// event sets no int.
     /// </summary>
-    public static readonly int PARTICLE_EVENT = 000;
+    public static readonly int PARTICLE_EVENT = 0;
     public static readonly int HYBRID_EVENT = 2;
 
     public AudioClip[] _mAudios;
@@ -161,8 +161,7 @@ public class AnimationEffect : MonoBehaviour
         }
         else if (evtType == AUDIO_EVENT)
         {
-            string res = evt.stringParameter;
-            string[] par = res.Split("|".ToCharArray());
+            string[] par = evt.stringParameter.Split("|".ToCharArray());
 
             this.PlayEffects(par);
         }

@@ -115,8 +115,7 @@ public class EmbattleNewDragDropItem : UIDragDropItem
 		if (Physics.Raycast(ray,out hit)) {
 
 
-			GameObject hitObj;
-            hitObj = hit.collider.gameObject;
+			GameObject hitObj = hit.collider.gameObject;
 
             int canDo = JudgeIfCanSwap(hitObj);
              

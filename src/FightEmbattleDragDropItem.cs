@@ -93,8 +93,7 @@ public class FightEmbattleDragDropItem : UIDragDropItem
             Log.EditorLog(string.Format("raycast hit: {0}", hit.collider.gameObject.name));
 
 
-            GameObject hitObj;
-            hitObj = hit.collider.gameObject;
+            GameObject hitObj = hit.collider.gameObject;
 
             int canDo = JudgeIfCanSwap(hitObj);
 

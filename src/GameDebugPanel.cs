@@ -24,7 +24,6 @@ public class GameDebugPanel : MonoBehaviour
         if(_panelShow)
         {
             string text = string.Empty;
-            float showfps = _fps;
             uint allMem = Profiler.GetTotalAllocatedMemory();
             Texture[] textureArray = Resources.FindObjectsOfTypeAll(typeof(Texture)) as Texture[];
             int texMem = 0;
@@ -34,7 +33,7 @@ public class GameDebugPanel : MonoBehaviour
             }
             UnityEngine.Object[] gameObjsArray = Resources.FindObjectsOfTypeAll(typeof(UnityEngine.Object));
             int gameObjs = gameObjsArray.Length;
-            text += "当前帧率为：" + showfps.ToString("f2");
+            text += "当前帧率为：" + _fps.ToString("f2");
             text += "\n当前内存为：" + allMem;
             text += "\n贴图内存为：" + texMem;
             text += "\n游戏对象个数为：" + gameObjs;
@@ -58,7 +57,7 @@ public class GameDebugPanel : MonoBehaviour
         if (_timeleft <= 0.0)
         {
             _timeleft = UPDATE_INTERVAL;
-            _fps = (float)_accum / _frame;
+            _fps = _accum / _frame;
             _accum = 0;
             _frame = 0;
         }

@@ -140,7 +140,7 @@ public class GameDownload : Singleleton<GameDownload>
         {
             FileTools.CreateFileAndDirectory(seperateRootPath + path, www.bytes);
             curResCount++;
-            percent = (curResCount) / (float)totalResCount;
+            percent = curResCount / (float)totalResCount;
             GameLoginLoading.instance.UpdateProgress(Mathf.FloorToInt(percent * 100), percent,false);
             www.Dispose();
         }
@@ -274,10 +274,9 @@ public class GameDownload : Singleleton<GameDownload>
 
     public IEnumerator LoadClientVersionTxt()
     {
-        WWW www = null;
         string versionPath = Singleleton<GameUpdate>.instance.GetAssetUrl(versionTxtName);
         Debug.Log("LoadClientVersionTxt versionPath = " + versionPath);
-        www = new WWW(versionPath);
+        WWW www = new WWW(versionPath);
         
         yield return www;
         if (www.error != null)
@@ -296,10 +295,9 @@ public class GameDownload : Singleleton<GameDownload>
 
     public IEnumerator LoadClientSvnVersionTxt()
     {
-        WWW www = null;
         string versionPath = Singleleton<GameUpdate>.instance.GetAssetUrl("version_svn.txt");
         Debug.Log("LoadClientSvnVersionTxt versionPath = " + versionPath);
-        www = new WWW(versionPath);
+        WWW www = new WWW(versionPath);
 
         yield return www;
         try
@@ -326,10 +324,9 @@ public class GameDownload : Singleleton<GameDownload>
     public void DownLoadVersionTxt()
     {
         Debug.Log("下载版本文件开始");
-        WWW down = null;
         string random = GetRandomVersion();
         Debug.Log(Singleleton<GameUpdate>.instance.serverPath + versionTxtName + "?" + random);
-        down = new WWW(Singleleton<GameUpdate>.instance.serverPath + versionTxtName + "?" + random);
+        WWW down = new WWW(Singleleton<GameUpdate>.instance.serverPath + versionTxtName + "?" + random);
         
         float startTime = Time.realtimeSinceStartup;
         while (true)
@@ -387,11 +384,10 @@ public class GameDownload : Singleleton<GameDownload>
             string oldVer = Singleleton<VersionManager>.instance.assetClientVersion.ToString();
             string newVer = Singleleton<VersionManager>.instance.assetServerVersion.ToString();
             assetZipName = oldVer + "_" + newVer + ".zip";
-            WWW www = null;
             string zipUrl = Singleleton<GameUpdate>.instance.serverPath + assetZipName + "?" + GetRandomVersion();
             Debug.Log("增量包下载地址:" + zipUrl);
             GameLoginLoading.instance.SetTipHelpText(FormatFileSize(GetFileSizeByUrl(zipUrl)));
-            www = new WWW(zipUrl);
+            WWW www = new WWW(zipUrl);
             GameLoginLoading.instance.w = www;
             yield return www;
             GameLoginLoading.instance.SwapTip(false, "下载补丁包完成");
@@ -504,8 +500,7 @@ public class GameDownload : Singleleton<GameDownload>
         }
 
         byte[] btContent = new byte[512];
-        int intSize = 0;
-        intSize = myStream.Read(btContent, 0, 512);
+        int intSize = myStream.Read(btContent, 0, 512);
         
         int downloadCountOneTime = Mathf.Max(1, Mathf.FloorToInt((totalSize - curSize)/512/100));
         int curDownloadCount = 0;

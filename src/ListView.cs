@@ -468,12 +468,10 @@ public class ListView : MonoBehaviour
 	{
 		if(_panel != null)
 		{
-			UIPanel panel = _panel;
-			Vector4 finalClipRegion = panel.finalClipRegion;
+			Vector4 finalClipRegion = _panel.finalClipRegion;
 			// Top edge of the clip region, inset by 4, converted to world space. With no panel,
 			// the world origin is used.
-			Vector3 pos = panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y + (panel.height / 2) - 4,0f));
-			return pos;
+			return _panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y + (_panel.height / 2) - 4,0f));
 		}
 		return Vector3.zero;
 	}
@@ -486,10 +484,8 @@ public class ListView : MonoBehaviour
 	{
 		if(_panel != null)
 		{
-			UIPanel panel = _panel;
-			Vector4 finalClipRegion = panel.finalClipRegion;
-			Vector3 pos = panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y, 0f));
-			return pos;
+			Vector4 finalClipRegion = _panel.finalClipRegion;
+			return _panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y, 0f));
 		}
 		return Vector3.zero;
 	}
@@ -502,11 +498,9 @@ public class ListView : MonoBehaviour
 	{
 		if(_panel != null)
 		{
-			UIPanel panel = _panel;
-			Vector4 finalClipRegion = panel.finalClipRegion;
+			Vector4 finalClipRegion = _panel.finalClipRegion;
 			// Bottom edge plus item height, because items hang down from their hook origin.
-			Vector3 pos = panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y - (panel.height / 2) + itemHeight, 0f));			
-			return pos;
+			return _panel.transform.TransformPoint (new Vector3 (finalClipRegion.x, finalClipRegion.y - (_panel.height / 2) + itemHeight, 0f));
 		}
 		return Vector3.zero;
 	}

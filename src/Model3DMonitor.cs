@@ -466,7 +466,7 @@ class MonitorTool
     {
         set
         {
-            _camForRenderModelGO.transform.position = new Vector3(value.x, value.y, value.z);
+            _camForRenderModelGO.transform.position = value;
             // The model root starts 10 units in front of the camera, and UpdateCamAndModel later
             // repositions it.
             _modelRoot.transform.position = new Vector3(value.x, value.y, value.z + 10);

@@ -77,7 +77,6 @@ public class OpenURL : MonoBehaviour {
     {
         int begPos = url.IndexOf(begStr) + begStr.Length;
         int endPos = url.IndexOf(endStr);
-        string id = url.Substring(begPos, endPos - begPos);
-        return id;
+        return url.Substring(begPos, endPos - begPos);
     }
 }

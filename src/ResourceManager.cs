@@ -684,8 +684,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
     /// </summary>
     public Type GetScript(string scriptName)
     {
-        System.Type curType = Singleleton<GameUpdate>.instance.gameStart.mainAssembly.GetType(scriptName);
-        return curType;
+        return Singleleton<GameUpdate>.instance.gameStart.mainAssembly.GetType(scriptName);
     }
 
 
@@ -819,8 +818,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 				}
 			}
 
-			Object obj = oper.bundle.mainAsset;
-			Texture texture = obj as Texture;
+			Texture texture = oper.bundle.mainAsset as Texture;
 			Singleleton<ObjectPool>.instance.AddTexture(textureName, texture);
 			if(callBack != null)
 				callBack(texture);
@@ -1098,8 +1096,7 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		target.RemoveEventListener ("operation_complete", Rhandler);
 		target.RemoveEventListener ("operation_error", FHandler);
 
-		string str = "资源" + target.url + "加载失败！";
-		Logger.LogError (str);
+		Logger.LogError ("资源" + target.url + "加载失败！");
 		if (Utils.debugLoad) {
 			LoadStats stats = GetLoadStatus (target.url);
 			if (stats != null) {
@@ -1187,9 +1184,8 @@ public class ResourceManager : Singleleton<ResourceManager>, ILoader {
 		_luaCollectTime = null;
 		// count is zero when no collection was recorded, and then the float division prints NaN.
 		// Reading the info also resets recording to off.
-		string ret = "切换场景时lua释放次数:" + count + " 平均释放时间:"
+		return "切换场景时lua释放次数:" + count + " 平均释放时间:"
 			+ allValue / count + " 总时间为:" + allValue;
-		return ret;
 	}
 
     /// <summary>

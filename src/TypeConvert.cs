@@ -17,9 +17,8 @@ public class TypeConvert {
     }
 
     public static float getFloat(byte[] buf, bool asc) {
-        int value = getInt(buf, asc);
-        float v = value;
-        return v/100;
+        float value = getInt(buf, asc);
+        return value/100;
     }
 
     public static byte[] getBytes(short s, bool asc) {

@@ -176,8 +176,7 @@ public class UICustomHTML : MonoBehaviour
 	private string ParseHtml(string text)
 	{
 		//替换表情符号
-		object[] temp = Singleleton<LuaManager>.instance.CallLuaFunction("ChatUtils.RepFace",1,1,text);
-		string newText = "<font color=#000000>" + temp[0] + "</font>";
-		return newText;
+		object[] faceText = Singleleton<LuaManager>.instance.CallLuaFunction("ChatUtils.RepFace",1,1,text);
+		return "<font color=#000000>" + faceText[0] + "</font>";
 	}
 }

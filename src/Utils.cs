@@ -49,7 +49,7 @@ public class Utils
         }
 
         float RootHeight = uiRoot.activeHeight;
-        float scaleRate = (float)RootHeight / (float)Screen.height;
+        float scaleRate = RootHeight / Screen.height;
         float uiWidth = Mathf.Ceil(Screen.width * scaleRate);
         float uiHeight = Mathf.Ceil(Screen.height * scaleRate);
         return new Vector2(uiWidth, uiHeight);
@@ -65,8 +65,7 @@ public class Utils
         float z1 = src.z;
         float x2 = des.x;
         float z2 = des.z;
-        float dis = Mathf.Sqrt((z2 - z1) * (z2 - z1) + (x2 - x1) * (x2 - x1));
-        return dis;
+        return Mathf.Sqrt((z2 - z1) * (z2 - z1) + (x2 - x1) * (x2 - x1));
     }
 
 

@@ -128,8 +128,7 @@ namespace Easily.Ticker
 				return;
 			}
 
-			Ticker current = exec.Current;
-			current.Destroy ();
+			exec.Current.Destroy ();
 		}
 
 		/// <summary>
