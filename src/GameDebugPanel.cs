@@ -14,7 +14,7 @@ public class GameDebugPanel : MonoBehaviour
     {
         float scaleX = Convert.ToSingle(Screen.width)/1140.0f;
         float scaleY = Convert.ToSingle(Screen.height)/768.0f;
-        GUI.matrix = Matrix4x4.TRS(new Vector3(0, 0, 0), Quaternion.identity, new Vector3(scaleX, scaleY,1));
+        GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scaleX, scaleY,1));
 
         if (GUI.Button(new Rect(1040, 468, 100, 60), "Debug"))
         {

@@ -153,7 +153,7 @@ public class GameStart : MonoBehaviour
 
             var parent = GameObject.Find("UI Root/Camera");
             loading.transform.parent = parent.transform;
-            loading.transform.localPosition = new Vector3(0, 0, 0);
+            loading.transform.localPosition = Vector3.zero;
             loading.transform.localRotation = Quaternion.identity;
             loading.transform.localScale = Vector3.one;
             GameLoginLoading.instance = loading.AddComponent<GameLoginLoading>();

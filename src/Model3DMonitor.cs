@@ -127,7 +127,7 @@ public class Model3DMonitor : MonoBehaviour
         // origin first so the bounds are relative to its pivot.
         Bounds modelMaxBounds = new Bounds();
         Vector3 oldModelPos = model.transform.position;
-        model.transform.position = new Vector3(0, 0, 0);
+        model.transform.position = Vector3.zero;
 
         Renderer[] renderers = model.GetComponentsInChildren<Renderer>();
         if (null != renderers && renderers.Length > 0)
@@ -203,8 +203,8 @@ public class Model3DMonitor : MonoBehaviour
         _spinZoneGO.layer = this.UICamera.gameObject.layer;
         _spinZoneGO.name = "spinZone";
         _spinZoneGO.transform.parent = this.transform;
-        _spinZoneGO.transform.localEulerAngles = new Vector3(0, 0, 0);
-        _spinZoneGO.transform.localScale = new Vector3(1, 1, 1);
+        _spinZoneGO.transform.localEulerAngles = Vector3.zero;
+        _spinZoneGO.transform.localScale = Vector3.one;
 
         UIWidget spinZoneWgt = _spinZoneGO.AddComponent<UIWidget>();
         // The zone sits one depth above this widget so it receives touches first.
@@ -222,7 +222,7 @@ public class Model3DMonitor : MonoBehaviour
                                                         this.TopLeft.localPosition.y - spinZoneHeight / 2);
         BoxCollider spinZoneBoxCollider = _spinZoneGO.AddComponent<BoxCollider>();
         spinZoneBoxCollider.isTrigger = true;
-        spinZoneBoxCollider.center = new Vector3(0, 0, 0);
+        spinZoneBoxCollider.center = Vector3.zero;
         spinZoneBoxCollider.size = new Vector3(spinZoneWidth, spinZoneHeight, 0);
     }
 
@@ -294,7 +294,7 @@ public class Model3DMonitor : MonoBehaviour
         if (null != this._model && null != _mt)
         {
             this._model.transform.parent = _mt.modelRoot.transform;
-            _model.transform.localPosition = new Vector3(0, 0, 0);
+            _model.transform.localPosition = Vector3.zero;
 
             if (changeModelAngle)
             {

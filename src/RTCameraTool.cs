@@ -122,8 +122,8 @@ class RTCameraTool
         if (null == model) { return; }
 
         model.transform.parent = _modelRoot.transform;
-        model.transform.localPosition = new Vector3(0, 0, 0);
-        model.transform.localEulerAngles = new Vector3(0, 0, 0);
+        model.transform.localPosition = Vector3.zero;
+        model.transform.localEulerAngles = Vector3.zero;
     }
 
     void UnmountModel(GameObject model)
@@ -151,7 +151,7 @@ class RTCameraTool
         var oldModelPos = model.transform.position;
         // The model sits at the origin while it is measured, so the bounds are relative to its
         // pivot. Its position is restored afterwards.
-        model.transform.position = new Vector3(0, 0, 0);
+        model.transform.position = Vector3.zero;
         Renderer[] nodes  = model.GetComponentsInChildren<Renderer>();
         if (nodes != null && nodes.Length > 0)
         {

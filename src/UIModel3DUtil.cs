@@ -10,7 +10,7 @@ public class UIModel3DUtil
     public static float CamNearClipPlane = 0;
     public static float CamFarClipPlane = 100;
 
-    public static Vector3 CamInitPos_Normal = new Vector3(0, 0, 0);
+    public static Vector3 CamInitPos_Normal = Vector3.zero;
     public static Vector3 CamDeltaPos_Normal = new Vector3(200, 0, 0);
 
     public static Vector3 CamInitPos_RenderTex = new Vector3(0, 1000, 0);

@@ -45,7 +45,7 @@ public class Utils
        UIRoot uiRoot =  Object.FindObjectOfType<UIRoot>();
        if (null == uiRoot)
         {
-            return new Vector2(0, 0);
+            return Vector2.zero;
         }
 
         float RootHeight = uiRoot.activeHeight;
@@ -228,7 +228,7 @@ public class Utils
     {
         Bounds bounds = new Bounds();
         var oldModelPos = model.transform.position;
-        model.transform.position = new Vector3(0, 0, 0);
+        model.transform.position = Vector3.zero;
         Renderer[] nodes = model.GetComponentsInChildren<Renderer>();
         if (nodes != null && nodes.Length > 0)
         {
